@@ -1,0 +1,232 @@
+/*
+ * Holds small helper types for router discovery: a worker record, two identical tables of status
+ * codes, an address pair with a label, and two ITOTR64Device adapters. Each adapter keeps the
+ * handle that Init writes and passes it to every later call into Module. DynamicTotr64Device uses
+ * the entry points ending in 2, and NativeTotr64Device uses the others.
+ */
+using System;
+using System.Threading;
+
+namespace App.Discovery
+{
+	/// <summary>
+	/// Only Context is set here; Dial and DoneEvent stay null.
+	/// </summary>
+	internal sealed class DialWorker
+	{
+		protected Fendavel.RtrAgent.CSpeedPortDial Dial;
+		protected ManualResetEvent DoneEvent;
+		protected DeviceDiscovery Context;
+
+		public DialWorker(DeviceDiscovery param)
+		{
+			Context = param;
+		}
+	}
+	internal sealed class ErrorCodes
+	{
+		public static int Success;
+		public static int FileNotFound;
+		public static int InvalidIndex;
+
+		public ErrorCodes()
+		{
+		}
+		/// <summary>
+		/// Sets the same three values that ErrorCodeTable and the ERROR_ methods of both device
+		/// classes return.
+		/// </summary>
+		static ErrorCodes()
+		{
+			InvalidIndex = 1413;
+			FileNotFound = 2;
+			Success = 0;
+		}
+	}
+	internal sealed class ErrorCodeTable
+	{
+		public static int Success;
+		public static int FileNotFound;
+		public static int InvalidIndex;
+
+		public ErrorCodeTable()
+		{
+		}
+		static ErrorCodeTable()
+		{
+			InvalidIndex = 1413;
+			FileNotFound = 2;
+			Success = 0;
+		}
+	}
+	/// <summary>
+	/// Pairs a gateway address with a local adapter address, the same two strings FindRouterExEx
+	/// takes, plus a label.
+	/// </summary>
+	internal sealed class RouterInfo
+	{
+		public string GatewayIp;
+		public string AdapterIp;
+		public string Label;
+
+		public RouterInfo()
+		{
+			GatewayIp = null;
+			AdapterIp = null;
+			Label = null;
+		}
+
+		public RouterInfo(string gatewayIp, string adapterIp, string label)
+		{
+			GatewayIp = gatewayIp;
+			AdapterIp = adapterIp;
+			Label = label;
+		}
+	}
+	internal sealed class DynamicTotr64Device : Fendavel.RtrAgent.ITOTR64Device
+	{
+		/// <summary>
+		/// Stays IntPtr.Zero until Init fills it by reference, and every other method passes it on
+		/// as is, so calls made before Init pass a zero handle.
+		/// </summary>
+		public IntPtr Handle;
+
+		public DynamicTotr64Device()
+		{
+		}
+		public int Init(bool traceOn)
+		{
+			int num;
+			// The native result is returned unchanged; the ERROR_ methods give the values to
+			// compare it with: 0, 2 and 1413.
+			int num2 = Module.TOTR64Device_Init2(ref this.Handle, traceOn);
+			num = num2;
+			return num;
+		}
+		public int ERROR_SUCCESS()
+		{
+			int num = 0;
+			return num;
+		}
+		public int ERROR_FILE_NOT_FOUND()
+		{
+			int num = 2;
+			return num;
+		}
+		public int ERROR_INVALID_INDEX()
+		{
+			int num = 1413;
+			return num;
+		}
+		public int FindRouterEx(string gatewayIP, int duration)
+		{
+			int num;
+			int num2 = Module.TOTR64Device_FindRouterEx2(gatewayIP, duration, this.Handle);
+			num = num2;
+			return num;
+		}
+		public int FindRouterExEx(string gatewayIP, string adapterIP, int duration)
+		{
+			int num;
+			int num2 = Module.TOTR64Device_FindRouterExEx2(gatewayIP, adapterIP, duration, this.Handle);
+			num = num2;
+			return num;
+		}
+		/// <summary>
+		/// The buffer pointer and its size come back through the ref parameters.
+		/// </summary>
+		public int GetSSDPData(int iRtrNo, int iType, ref IntPtr lpBuf, ref int iSize)
+		{
+			int num;
+			int num2 = Module.TOTR64Device_GetSSDPData2(iRtrNo, iType, ref lpBuf, ref iSize, this.Handle);
+			num = num2;
+			return num;
+		}
+		/// <summary>
+		/// Both the service list and the port data come back as pointer and length pairs through
+		/// ref parameters.
+		/// </summary>
+		public int GetServiceList(int iRtrNo, ref IntPtr pServiceList, ref int dwServiceListLen, ref IntPtr pPort, ref int dwlenIPwPort)
+		{
+			int num;
+			int num2 = Module.TOTR64Device_GetServiceList2(iRtrNo, ref pServiceList, ref dwServiceListLen, ref pPort, ref dwlenIPwPort, this.Handle);
+			num = num2;
+			return num;
+		}
+		public int Cleanup()
+		{
+			int num = Module.TOTR64Device_Cleanup2(this.Handle);
+			return num;
+		}
+		public int Break()
+		{
+			int num = Module.TOTR64Device_Break2(this.Handle);
+			return num;
+		}
+	}
+	internal sealed class NativeTotr64Device : Fendavel.RtrAgent.ITOTR64Device
+	{
+		/// <summary>
+		/// Plays the same role as DynamicTotr64Device.Handle, for the entry points without the 2
+		/// suffix.
+		/// </summary>
+		public IntPtr Handle;
+
+		public NativeTotr64Device()
+		{
+		}
+		/// <summary>
+		/// Returns the native result directly, as every method of this class does.
+		/// </summary>
+		public int Init(bool traceOn)
+		{
+			int num = Module.TOTR64Device_Init(ref this.Handle, traceOn);
+			return num;
+		}
+		public int ERROR_SUCCESS()
+		{
+			int num = 0;
+			return num;
+		}
+		public int ERROR_FILE_NOT_FOUND()
+		{
+			int num = 2;
+			return num;
+		}
+		public int ERROR_INVALID_INDEX()
+		{
+			int num = 1413;
+			return num;
+		}
+		public int FindRouterEx(string gatewayIP, int duration)
+		{
+			int num = Module.TOTR64Device_FindRouterEx(gatewayIP, duration, this.Handle);
+			return num;
+		}
+		public int FindRouterExEx(string gatewayIP, string adapterIP, int duration)
+		{
+			int num = Module.TOTR64Device_FindRouterExEx(gatewayIP, adapterIP, duration, this.Handle);
+			return num;
+		}
+		public int GetSSDPData(int iRtrNo, int iType, ref IntPtr lpBuf, ref int iSize)
+		{
+			int num = Module.TOTR64Device_GetSSDPData(iRtrNo, iType, ref lpBuf, ref iSize, this.Handle);
+			return num;
+		}
+		public int GetServiceList(int iRtrNo, ref IntPtr pServiceList, ref int dwServiceListLen, ref IntPtr pPort, ref int dwlenIPwPort)
+		{
+			int num = Module.TOTR64Device_GetServiceList(iRtrNo, ref pServiceList, ref dwServiceListLen, ref pPort, ref dwlenIPwPort, this.Handle);
+			return num;
+		}
+		public int Cleanup()
+		{
+			int num = Module.TOTR64Device_Cleanup(this.Handle);
+			return num;
+		}
+		public int Break()
+		{
+			int num = Module.TOTR64Device_Break(this.Handle);
+			return num;
+		}
+	}
+}

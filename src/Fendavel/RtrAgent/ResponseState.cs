@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Net;
+
+namespace Fendavel.RtrAgent
+{
+    // class to maintain all necessary asynchronous for writing content
+    public sealed class ResponseState
+    {
+        public StringBuilder ResponseData;
+        public byte[] bufferRead;
+        public WebRequest request;
+        public WebResponse response;
+        public Stream responseStream;
+        public Exception eException;
+
+        // maximum bytes
+        private static int BUFFER_SIZE = 1024;
+
+        public ResponseState()
+        {
+            eException = null;
+            bufferRead = new byte[BUFFER_SIZE];
+            ResponseData = new StringBuilder("") ;
+            request = null;
+            responseStream = null;
+            return;   // (this)
+        } // ResponseState	
+    }
+}
