@@ -10,7 +10,7 @@ using System.Threading;
 namespace App.Discovery
 {
 	/// <summary>
-	/// Only Context is set here; Dial and DoneEvent stay null.
+	/// Context is set here and DoneEvent by fp; Dial stays null.
 	/// </summary>
 	internal sealed class DialWorker
 	{
@@ -21,6 +21,10 @@ namespace App.Discovery
 		public DialWorker(DeviceDiscovery param)
 		{
 			Context = param;
+		}
+		public void fp(ManualResetEvent doneEvent)
+		{
+			DoneEvent = doneEvent;
 		}
 	}
 	internal sealed class ErrorCodes
@@ -63,7 +67,7 @@ namespace App.Discovery
 	/// Pairs a gateway address with a local adapter address, the same two strings FindRouterExEx
 	/// takes, plus a label.
 	/// </summary>
-	internal sealed class RouterInfo
+	internal sealed class RouterInfo : IDisposable
 	{
 		public string GatewayIp;
 		public string AdapterIp;
@@ -81,6 +85,9 @@ namespace App.Discovery
 			GatewayIp = gatewayIp;
 			AdapterIp = adapterIp;
 			Label = label;
+		}
+		public void Dispose()
+		{
 		}
 	}
 	internal sealed class DynamicTotr64Device : Fendavel.RtrAgent.ITOTR64Device

@@ -128,5 +128,9 @@ namespace Fendavel.RtrAgent
     WPAand11i  = 4,
     UNKNOWN    = 5
   }
+  public enum MTOCFG_ROUTERTYP : int
+  {
+    UNKNOWN = 0
+  }
 #endregion TOTR64_Router_Methods
 }

@@ -169,7 +169,7 @@ namespace Fendavel.RtrAgent
                 }
                 if(0 == nFound)
                 {
-                    Ouput.WriteLine( String.Format( String.Format(   "Error_in_InitialCheck...{0}"  , new object[ 0 ] ), new object[ 0 ] ));
+                    Ouput.WriteLine( String.Format( String.Format(   "Error_in_InitialCheck...{0}"  , new object[ 1 ] ), new object[ 0 ] ));
                     return 304;
                 }
             }
@@ -678,4 +678,7 @@ namespace Fendavel.RtrAgent
         }
     }
     #endregion
+    sealed public class TRtrAgent
+    {
+    }
 }

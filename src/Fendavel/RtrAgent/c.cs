@@ -32,6 +32,11 @@ namespace Fendavel.RtrAgent
             requestState = new RequestState();
             return;   // (this)
         }
+
+        public CAsynHttpWebRequest(System.Xml.XmlDocument xmlDocument) : this()
+        {
+            requestState.xmlDocument = xmlDocument;
+        }
         
         /**
         * Make an Asynchronuous HttpRequest by the given method and 
