@@ -33,7 +33,7 @@ namespace Fendavel.RtrAgent
             return;   // (this)
         }
 
-        public CAsynHttpWebRequest(System.Xml.XmlDocument xmlDocument) : this()
+        public CAsynHttpWebRequest(XmlDocument xmlDocument) : this()
         {
             requestState.xmlDocument = xmlDocument;
         }
