@@ -14,8 +14,9 @@ namespace Fendavel.RtrAgent.Tests
     /// </summary>
     public class StatPageDialTests
     {
-        // Answers one request with the page and closes, which ends the reader's receive; returns
-        // the request's first line.
+        // Answers one request with the page as an HTTP/1.1 server does: the connection stays open
+        // unless the request asks to close it, and then the server waits for the reader to close
+        // its end. Returns the request's first line.
         static string Check(string page, out COCtrlStatPageDial dial, out int result)
         {
             var listener = new TcpListener(IPAddress.Loopback, 80);
@@ -33,6 +34,10 @@ namespace Fendavel.RtrAgent.Tests
                             request.Append(Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
                         byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n\r\n" + page);
                         stream.Write(answer, 0, answer.Length);
+                        if (request.ToString().Contains("\r\nConnection: close\r\n"))
+                            client.Client.Shutdown(SocketShutdown.Send);
+                        client.ReceiveTimeout = 5000;
+                        Assert.Equal(0, stream.Read(buffer, 0, buffer.Length));
                         return request.ToString().Split('\r')[0];
                     }
                 });

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml;
 using TOTR64.TOTR64Errors;
 using Xunit;
@@ -23,7 +25,7 @@ namespace Fendavel.RtrAgent.Tests
             Assert.True(new MacAddress("") == new MacAddress(null));
             Assert.False(lower == new MacAddress(""));
             Assert.False(lower == null);
-            Assert.Throws<InvalidCastException>(() => lower.Equals((object)"00:1a:2b:3c:4d:5e"));
+            Assert.False(lower.Equals((object)"00:1a:2b:3c:4d:5e"));
         }
 
         [Fact]
@@ -65,6 +67,48 @@ namespace Fendavel.RtrAgent.Tests
                 Assert.Equal("<answer>42</answer>", answer.ReadToEnd());
                 Assert.Contains("<request>GetInfo</request>", router.LastBody);
             }
+        }
+
+        [Fact]
+        public void EachResponseEndsOnItsOwnCancel()
+        {
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            try
+            {
+                string address = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/";
+                Func<ManualResetEvent, Task<TextReader>> wait = cancel => Task.Run(() =>
+                {
+                    Exception error = null;
+                    return new CAsynHttpWebResponse().MakeAsyncResponse((HttpWebRequest)WebRequest.Create(address), ref error, cancel);
+                });
+                var cancelFirst = new ManualResetEvent(false);
+                var cancelSecond = new ManualResetEvent(false);
+                var first = wait(cancelFirst);
+                var second = wait(cancelSecond);
+                Thread.Sleep(300);
+
+                cancelFirst.Set();
+                var thrown = Assert.Throws<AggregateException>(() => first.Result);
+                Assert.Equal(WebExceptionStatus.RequestCanceled, ((WebException)thrown.InnerException).Status);
+                Thread.Sleep(300);
+                Assert.False(second.IsCompleted);
+
+                cancelSecond.Set();
+                Assert.Throws<AggregateException>(() => second.Result);
+            }
+            finally
+            {
+                silent.Stop();
+            }
+        }
+
+        [Fact]
+        public void CertificatePolicyAcceptsOnlyCertificatesWithoutProblems()
+        {
+            var policy = new App.Discovery.AcceptAllCertificatePolicy();
+            Assert.True(policy.CheckValidationResult(null, null, null, 0));
+            Assert.False(policy.CheckValidationResult(null, null, null, unchecked((int)0x800B0109)));
         }
     }
 }

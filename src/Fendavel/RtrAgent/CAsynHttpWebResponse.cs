@@ -23,18 +23,26 @@ namespace Fendavel.RtrAgent
             TextReader txtReader = null;
             // set the web request instance to the request state structure            
             responseState.request = objHTTPReq;
-            bool bReset = WebResponse_BeginGetResponse.allDone.Reset();
+            responseState.eException = null;
+            responseState.ResponseData.Length = 0;
+            bool bReset = responseState.allDone.Reset();
             // reset the event to non signal - [WAIT handle]------------------->
             IAsyncResult asyncResult = (IAsyncResult)objHTTPReq.BeginGetResponse(new AsyncCallback(WebResponse_BeginGetResponse.RespCallback), responseState);
-            if (! ( null == asyncResult || true == asyncResult.IsCompleted ) )
+            if (null != asyncResult)
             {
-                // wait here with timeout until RespCallback() has been called!
+                // wait here with timeout until the response has been read!
                 WaitHandle[] globalHandles = {
-				WebResponse_BeginGetResponse.allDone,
+				responseState.allDone,
 				bEvent
                 } ;
                 int nWaitResult = WaitHandle.WaitAny(globalHandles,30000,false);
-                bool bRespDone = WebResponse_BeginGetResponse.allDone.Reset();
+                if (0 != nWaitResult)
+                {
+                    // timed out or cancelled: stop the request, so that no partial data is returned
+                    objHTTPReq.Abort();
+                    responseState.eException = new WebException("no response", WaitHandle.WaitTimeout == nWaitResult ? WebExceptionStatus.Timeout : WebExceptionStatus.RequestCanceled);
+                }
+                bool bRespDone = responseState.allDone.Reset();
                 bool bTReset = bEvent.Reset();
             }
             if (null != responseState.response)

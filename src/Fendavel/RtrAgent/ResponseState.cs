@@ -14,6 +14,8 @@ namespace Fendavel.RtrAgent
         public WebResponse response;
         public Stream responseStream;
         public Exception eException;
+        // signalled when this request's response has been read or has failed
+        public System.Threading.ManualResetEvent allDone;
 
         // maximum bytes
         private static int BUFFER_SIZE = 1024;
@@ -25,6 +27,7 @@ namespace Fendavel.RtrAgent
             ResponseData = new StringBuilder("") ;
             request = null;
             responseStream = null;
+            allDone = new System.Threading.ManualResetEvent(false);
             return;   // (this)
         } // ResponseState	
     }

@@ -209,7 +209,8 @@ namespace App.Discovery
 
 		public bool CheckValidationResult(System.Net.ServicePoint sp, System.Security.Cryptography.X509Certificates.X509Certificate cert, System.Net.WebRequest req, int problem)
 		{
-			bool e = true;return e;
+			// Only a certificate without any validation problem is accepted.
+			bool e = (0 == problem);return e;
 		}
     }
     #endregion
@@ -460,7 +461,7 @@ namespace Fendavel.RtrAgent
             if(obj==null)
                 return false;
             if(obj.GetType() != GetType())
-                throw new InvalidCastException("Object must be of type MacAddress.");
+                return false;
             bool e = Equals((MacAddress)obj);
             return e;
         }

@@ -36,7 +36,7 @@ namespace Fendavel.RtrAgent
                 doc.Save(streamWriter) ;
                 streamWriter.Close();
                 stream.Close();
-                bool bSet = WebRequest_BeginGetRequest.allReqDone.Set();
+                bool bSet = requestState.allReqDone.Set();
             }
             catch (Exception ex)
             {
@@ -49,7 +49,7 @@ namespace Fendavel.RtrAgent
                     stream.Close(); 
                 }
                 requestState.eException = ex;
-                bool bSet = WebRequest_BeginGetRequest.allReqDone.Set();
+                bool bSet = requestState.allReqDone.Set();
             }
         } // WriteCallBack		
     }

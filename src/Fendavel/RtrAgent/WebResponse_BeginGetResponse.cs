@@ -42,7 +42,7 @@ namespace Fendavel.RtrAgent
                     responseState.responseStream.Close();
                 }
                 responseState.eException = ex;
-                allDone.Set();
+                responseState.allDone.Set();
             }
         }
         // Callback used by BeginRead() to process the received HTTP response
@@ -66,24 +66,26 @@ namespace Fendavel.RtrAgent
                         rs.ResponseData.Append(strReceived) ;
                         IAsyncResult asynchronousResult = responseStream.BeginRead(rs.bufferRead, 0, WebResponse_BeginGetResponse.BUFFER_SIZE , new AsyncCallback(ReadCallBack), rs);
                     }
-                    catch(Exception)
+                    catch(Exception ex)
                     {
                         // end current read
                         responseStream.Close() ;
-                        bool bRet = WebResponse_BeginGetResponse.allDone.Set();
+                        rs.eException = ex;
+                        bool bRet = rs.allDone.Set();
                     }
                 }	
                 else
                 {
                     // end current read
                     responseStream.Close() ;
-                    bool bRet = WebResponse_BeginGetResponse.allDone.Set();	
+                    bool bRet = rs.allDone.Set();	
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 responseStream.Close() ;
-                bool bSet = WebResponse_BeginGetResponse.allDone.Set();
+                rs.eException = ex;
+                bool bSet = rs.allDone.Set();
             }		
         }       
     } // sealed class WebResponse_BeginGetResponse

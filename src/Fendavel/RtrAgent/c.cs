@@ -14,11 +14,14 @@ namespace Fendavel.RtrAgent
         public HttpWebRequest request;
         public XmlDocument xmlDocument;
         public Exception eException;
+        // signalled when this request's body has been written or has failed
+        public ManualResetEvent allReqDone;
         
         public RequestState()
         {
             request = null;
             xmlDocument = null;
+            allReqDone = new ManualResetEvent(false);
             return;   // (this)
         } // RequestState	
     } // sealed class RequestState
@@ -47,19 +50,20 @@ namespace Fendavel.RtrAgent
         {
             bool bHttpReqSuccess = false ;
             requestState.request = objHTTPReq;
-            bool bReset = WebRequest_BeginGetRequest.allReqDone.Reset();
+            requestState.eException = null;
+            bool bReset = requestState.allReqDone.Reset();
             IAsyncResult asyncResult = (IAsyncResult)objHTTPReq.BeginGetRequestStream(new AsyncCallback(WebRequest_BeginGetRequest.WriteCallBack),requestState);
-            if (! ( null == asyncResult || true == asyncResult.IsCompleted ) )
+            if (null != asyncResult)
             {
                 // wait here with timeout until WriteCallBack() has been called!
                 ManualResetEvent[] globalHandles = {
-                                WebRequest_BeginGetRequest.allReqDone,
+                                requestState.allReqDone,
                                 bEvent
                             };
 
                 int nResult = WaitHandle.WaitAny(globalHandles , 30000, false);
-                bool bReq = WebRequest_BeginGetRequest.allReqDone.Reset();
-                bHttpReqSuccess = true;
+                bool bReq = requestState.allReqDone.Reset();
+                bHttpReqSuccess = (0 == nResult);
             }	
             // is there an error from the WriteCallBack() function
             if (null != requestState.eException)

@@ -17,9 +17,9 @@ namespace Fendavel.RtrAgent
         // Hash table to avoid reload during the same task of refresh the page
         private Hashtable		 htPageCash;
         
-        private static ManualResetEvent connectDone;
-        private static ManualResetEvent sendDone;
-        private static ManualResetEvent receiveDone;
+        private ManualResetEvent connectDone;
+        private ManualResetEvent sendDone;
+        private ManualResetEvent receiveDone;
 
         // The response from the remote device.
         private static String response = String.Empty;
@@ -78,7 +78,7 @@ namespace Fendavel.RtrAgent
 
         public TextReader SocketSendReceive(String strIP, String strURL, int port)
         {	
-            string speedPortRequest = "GET " + strURL + " HTTP/1.1\r\nHost: " + strIP + "\r\nContent-Length: 0\r\n\r\n";
+            string speedPortRequest = "GET " + strURL + " HTTP/1.1\r\nHost: " + strIP + "\r\nConnection: close\r\nContent-Length: 0\r\n\r\n";
 
             byte[] bytes = Encoding.ASCII.GetBytes(speedPortRequest);
 
@@ -119,10 +119,12 @@ namespace Fendavel.RtrAgent
                         strResponse = receiveSocketState.ReceivedText.ToString();
                     }
                 }
+                mysocket.Close();
                 return new StringReader(strResponse);
             }
             else
             {
+                mysocket.Close();
                 return null;
             }
         } // sendReceive
@@ -150,11 +152,12 @@ namespace Fendavel.RtrAgent
 			{
 				return mySocket;
 			}
+			mySocket.Close();
 			return null;
 		} // connect
 
 		// Called by BeginConnect. This method just ends the connection.
-		private static void ConnectCallback(IAsyncResult connectAsynResult)
+		private void ConnectCallback(IAsyncResult connectAsynResult)
 		{
 			try
 			{
@@ -172,7 +175,7 @@ namespace Fendavel.RtrAgent
 		} // SocketConnectCallback
 
 		// Send complete callback function
-		private static void SendCallback(IAsyncResult sendAsynResult)
+		private void SendCallback(IAsyncResult sendAsynResult)
 		{
 			try 
 			{
@@ -190,7 +193,7 @@ namespace Fendavel.RtrAgent
 		} // SocketSendCallback
 
 		// Receive callback function
-		private static void ReceiveCallback(IAsyncResult receiveAsynResult)
+		private void ReceiveCallback(IAsyncResult receiveAsynResult)
 		{
 			try
 			{
@@ -284,14 +287,14 @@ namespace Fendavel.RtrAgent
         /// <returns>Result code accordingly: SPEED_PORT_ERR_SUCCESS, SPEED_PORT_ERR_UNDETECTED_NETWORK, SPEED_PORT_ERR_INVALID_URL, ...</returns>
         public virtual int InitialCheck(string strRouterAddr)
         {
-            Debug.Assert(true, "Overide this Mehtod");
+            Debug.Assert(false, "Overide this Mehtod");
             int nResult = 0 ;			
             return nResult ;
         }
 
         public virtual int OnlineCheck(string strRouterAddr)
         {
-            Debug.Assert(true, "Overide this Mehtod");
+            Debug.Assert(false, "Overide this Mehtod");
             int nResult = 0 ;			
             return nResult ;
         } // CSpeedPortDial.OnlineCheck            
@@ -304,13 +307,13 @@ namespace Fendavel.RtrAgent
             }
             catch (NullReferenceException nullRefEx)
             {
-                Ouput.WriteLine(string.Format(nullRefEx.Message));
+                Ouput.WriteLine(string.Format("{0}", nullRefEx.Message));
                 Debug.Assert(true);
                 return 109;
             }
             catch (WebException webEx)
             {
-                Ouput.WriteLine(string.Format(webEx.Message));
+                Ouput.WriteLine(string.Format("{0}", webEx.Message));
 
                 switch (webEx.Status)
                 {
@@ -332,17 +335,17 @@ namespace Fendavel.RtrAgent
             // otherwise, say it's going to network error
             catch (System.Net.Sockets.SocketException sockEx)
             {
-                Ouput.WriteLine(string.Format(sockEx.Message)); 
+                Ouput.WriteLine(string.Format("{0}", sockEx.Message)); 
                 return 110;                
             }
             catch (RouterTR64CapableException rex)
             {
-                Ouput.WriteLine(string.Format(rex.Message)); 
+                Ouput.WriteLine(string.Format("{0}", rex.Message)); 
                 return 323;
             }
             catch(Exception e)
             {
-                Ouput.WriteLine(string.Format(e.Message)); 
+                Ouput.WriteLine(string.Format("{0}", e.Message)); 
                 return 205;
             }
         } // errorHandler
