@@ -35,6 +35,7 @@ namespace App.Discovery
         {
             this.Discovery = null;
             this.Scanner = new DialWorker(this);
+            this.StopEvent = new ManualResetEvent(false);
             this.Scanner.fp(this.StopEvent);
             this.Agent = agent;
             this.IsInitialized = false;

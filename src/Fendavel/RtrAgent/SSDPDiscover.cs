@@ -301,8 +301,8 @@ namespace Fendavel.RtrAgent
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool IsTR064SSDPGetServiceList(ITOTR64Device pITOTR64Device, string gatewayIP, int duration, [MarshalAs(UnmanagedType.U1)] bool traceOn)
 		{
-			// Declared outside the server loop, so a server whose column 5 gives no text is stored
-			// with the previous server's location, or with null if it is the first.
+			// Cleared for each server, so a server whose column 5 gives no text is stored with a
+			// null location.
 			string strLocationEntry = null;
 			bool fDiscoverFound = false;
 
@@ -337,6 +337,7 @@ namespace Fendavel.RtrAgent
 						// two servers, indexes 0 and 1 can add entries and index 2 ends the loop.
 						for (var iServer = 0; iServer < 10; iServer++)
 						{
+							strLocationEntry = null;
 							// iSize is set once per server, not once per column, so each
 							// GetSSDPData call receives as input the length that the previous
 							// column returned.
@@ -510,8 +511,8 @@ namespace Fendavel.RtrAgent
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool IsTR064SSDPGetServiceListEx(ITOTR64Device pITOTR64Device, string gatewayIP, string strAdapterIP, int duration, [MarshalAs(UnmanagedType.U1)] bool traceOn)
 		{
-			// As in the non-Ex method, this value carries over between servers, so a server
-			// without a column 5 inherits the previous location.
+			// As in the non-Ex method, this value is cleared for each server, so a server without
+			// a column 5 is stored with a null location.
 			string strLocationEntry = null;
 			bool fDiscoverFound = false;
 
@@ -543,6 +544,7 @@ namespace Fendavel.RtrAgent
 					{
 						for (var iServer = 0; iServer < 10; iServer++)
 						{
+							strLocationEntry = null;
 							// As before, iSize carries over between the columns of one server, and
 							// only column 5 is kept.
 							var iSize = 300;
