@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -12,15 +11,13 @@ namespace Fendavel.RtrAgent.Tests
         const string TestPage = "/cgi/test.cgi?show=co&get=5";
         const string StatusPage = "/cgi/getcl.exe?InetStat&WANIP";
 
-        // The readers take lines ahead of the one in hand without checking the page's end, so the
-        // page ends with enough plain lines for every scan.
         static string Lines(params string[] lines)
         {
-            return string.Join("\n", lines.Concat(Enumerable.Repeat("<p>filler</p>", 15)));
+            return string.Join("\n", lines);
         }
 
-        static readonly string Status = Lines(
-            "<html>",
+        // The rates' scan runs to the page's end.
+        static readonly string Rates = Lines(
             "function InetStat():",
             "<p>one</p>",
             "<p>two</p>",
@@ -29,9 +26,15 @@ namespace Fendavel.RtrAgent.Tests
             "DownstreamBitRate/BitsPerSecond = ",
             "document.write(getStr(a=\"xy1024>",
             "UpstreamBitRate/BitsPerSecond = ",
-            "document.write(getStr(a=\"xy256>",
-            "<p>5</p>", "<p>6</p>", "<p>7</p>", "<p>8</p>", "<p>9</p>",
-            "<td bgcolor=\"#FFFFFF\" width=\"145\" ><script>w(a=\"xxJonas1Out1Online=1:84.1.2.3\");</script>");
+            "document.write(getStr(a=\"xy256>");
+
+        static readonly string Status = Lines(
+            "<html>",
+            "<td bgcolor=\"#FFFFFF\" width=\"145\" ><script>w(a=\"xxJonas1Out1Online=184.1.2.3\");</script>",
+            Rates);
+
+        // The address's scan runs to the page's end.
+        static readonly string WanIp = Lines("var WANIP", "<p>1</p>", "<p>2</p>", "<p>3</p>", "<p>4</p>", "document.write(\"Jonas1Out1Online=184.1.2.3\");");
 
         [Fact]
         public void CW501InitialCheckReadsBothPages()
@@ -45,8 +48,7 @@ namespace Fendavel.RtrAgent.Tests
                 Assert.Equal(0, dial.InitialCheck(router.Address));
                 Assert.True(dial.m_bIsTOnlineProvider);
                 Assert.True(dial.m_bIsWANConnected);
-                // The address is read from seven characters past the start of the online marker.
-                Assert.Equal("ut1Online=1:84.1.2.3", dial.m_strWANIpAddr);
+                Assert.Equal("84.1.2.3", dial.m_strWANIpAddr);
                 Assert.Equal(1024, dial.m_lDownstreamBitRate);
                 Assert.Equal(256, dial.m_lUpstreamBitRate);
                 Assert.Equal(EINETSTATE.UNKNOWN, dial.m_eInetStatus);
@@ -74,12 +76,13 @@ namespace Fendavel.RtrAgent.Tests
             using (var router = new FakeWebRouter())
             {
                 router.Pages[TestPage] = Lines("Servicename: n");
-                router.Pages[StatusPage] = Status;
+                router.Pages[StatusPage] = WanIp;
                 var dial = new CW501Dial(new WebUIHost(new ManualResetEvent(false)));
 
                 Assert.Equal(0, dial.OnlineCheck(router.Address));
                 Assert.False(dial.m_bIsTOnlineProvider);
                 Assert.True(dial.m_bIsWANConnected);
+                Assert.Equal("84.1.2.3", dial.m_strWANIpAddr);
                 Assert.Equal(new[] { "GET " + StatusPage }, router.Requests);
             }
         }
@@ -90,12 +93,16 @@ namespace Fendavel.RtrAgent.Tests
             using (var router = new FakeWebRouter())
             {
                 router.Pages[TestPage] = Lines("Servicename: n", "addInfoHeader(\"Funktionsumfang\")");
-                router.Pages[StatusPage] = Status;
+                router.Pages[StatusPage] = Rates;
                 var dial = new CW900Dial(new WebUIHost(new ManualResetEvent(false)));
 
                 Assert.Equal(0, dial.InitialCheck(router.Address));
                 Assert.True(dial.m_bIsTOnlineProvider);
                 Assert.Equal(1024, dial.m_lDownstreamBitRate);
+
+                router.Pages[StatusPage] = WanIp;
+                Assert.Equal(0, dial.OnlineCheck(router.Address));
+                Assert.Equal("84.1.2.3", dial.m_strWANIpAddr);
 
                 router.Pages[TestPage] = Lines("addInfoHeader(\"bitte nicht beeinflussen\")");
                 Assert.Equal(304, new CW900Dial(new WebUIHost(new ManualResetEvent(false))).InitialCheck(router.Address));

@@ -264,7 +264,7 @@ namespace Fendavel.RtrAgent
 			// First form: the version is on the next line, which is consumed.
 			if(-1 != iPosition)
 			{
-				string		strAnswerLine			= arlAnswer[i++] as string;
+				string		strAnswerLine			= (i < arlAnswer.Count ? arlAnswer[i++] : null) as string;
 				if(null != strAnswerLine)
 				{
 					iPosition						= strAnswerLine.IndexOf("=\"");
@@ -286,7 +286,7 @@ namespace Fendavel.RtrAgent
 			// current i.
 			if(-1 != iPosition)
 			{
-				string		strAnswerLine			= arlAnswer[++i] as string;
+				string		strAnswerLine			= (++i < arlAnswer.Count ? arlAnswer[i] : null) as string;
 				if(null != strAnswerLine)
 				{
 					iPosition						= strAnswerLine.IndexOf(EmbeddedResources.ak(12660));
@@ -323,7 +323,7 @@ namespace Fendavel.RtrAgent
 		private int _processInetStatLine(ArrayList arlAnswer, ref int i, string strLine)
 		{
 			// we are expecting the status digit in the 2. following line
-			string		strAnswerLine			= arlAnswer[++i] as string;
+			string		strAnswerLine			= (++i < arlAnswer.Count ? arlAnswer[i] : null) as string;
 			// Because of the pre-increment, the line after the trigger is passed over and the
 			// second following line is searched. i stays on that line, so the caller's loop
 			// examines it again afterwards.
@@ -385,7 +385,7 @@ namespace Fendavel.RtrAgent
 			m_bIsWANConnected			= false;
 			while(true)
 			{
-				string			strAnswerLine			= arlAnswer[i++] as string;
+				string			strAnswerLine			= (i < arlAnswer.Count ? arlAnswer[i++] : null) as string;
 
 				// A null entry ends the scan before the counters move.
 				if(null == strAnswerLine)
@@ -439,10 +439,9 @@ namespace Fendavel.RtrAgent
 						m_bIsWANConnected	= true;
 						if(-1 != iPosition)
 						{
-							// The address is read from seven characters after the marker's start
-							// up to "\");", or to the end of the line if the closing text is not
-							// on it.
-							iPosition					+= 7;
+							// The address is read from the end of the marker up to "\");", or to
+							// the end of the line if the closing text is not on it.
+							iPosition					+= "Jonas1Out1Online=1".Length;
 							int							iPosLast	= strAnswerLine.IndexOf("\");", iPosition);		// check if we've all data at this line...
 							if(-1 != iPosLast)
 							{
@@ -506,12 +505,11 @@ namespace Fendavel.RtrAgent
 
 				// When offline, all three status tests run, so the last one that matches wins;
 				// text with both the refresh notice and "InetStat=1" ends as INETOFFLINE. When
-				// online, the address is read from seven characters past the marker's start to
-				// "\");" or to the text's end, and Math.Min keeps that start within the text's
-				// length.
+				// online, the address is read from the end of the marker to "\");" or to the
+				// text's end, and Math.Min keeps that start within the text's length.
 				if(true == m_bIsWANConnected)
 				{
-					iPos						+= 7;
+					iPos						+= "Jonas1Out1Online=1".Length;
 					int		iPosLast			= strStatus.IndexOf("\");", iPos);
 					if(-1 != iPosLast)
 						m_strWANIpAddr			= strStatus.Substring(iPos, iPosLast-iPos);
@@ -582,7 +580,7 @@ namespace Fendavel.RtrAgent
 
 			while(true)
 			{
-				string			strAnswerLine			= arlAnswer[i++] as string;
+				string			strAnswerLine			= (i < arlAnswer.Count ? arlAnswer[i++] : null) as string;
 
 				if(null == strAnswerLine)
 					break;

@@ -200,7 +200,7 @@ namespace Fendavel.RtrAgent
 			int	iPos1 = strLine.IndexOf(EmbeddedResources.ak(12548));
 			if(-1 != iPos1)
 			{
-				string strNext = (a_strLines[i++] as string);
+				string strNext = (i < a_strLines.Count ? a_strLines[i++] : null) as string;
 				if(strNext != null)
 				{
 					iPos1 = strNext.IndexOf(EmbeddedResources.ak(12593));
@@ -219,7 +219,7 @@ namespace Fendavel.RtrAgent
 			if(-1 != iPos1)
 			{
 				i++;
-				string strVersion = (a_strLines[i] as string);
+				string strVersion = (i < a_strLines.Count ? a_strLines[i] : null) as string;
 				if(strVersion != null)
 				{
 					iPos1 = strVersion.IndexOf(EmbeddedResources.ak(12660));
@@ -259,10 +259,10 @@ namespace Fendavel.RtrAgent
 		/// </summary>
 		private int ReadConnectionStatus(ArrayList a_strLines, ref int i, string strLine)
 		{
-			strLine = (a_strLines[i++] as string);
+			strLine = (i < a_strLines.Count ? a_strLines[i++] : null) as string;
 			if(strLine != null)
 			{
-				strLine = (a_strLines[i++] as string);
+				strLine = (i < a_strLines.Count ? a_strLines[i++] : null) as string;
 				if(strLine != null)
 				{
 					int	iPos1 = strLine.IndexOf(EmbeddedResources.ak(12849));
@@ -305,9 +305,9 @@ namespace Fendavel.RtrAgent
 			m_bIsWANConnected = false;
 			while(true)
 			{
-				// Every stored line is a non-null string, so this test never stops the loop;
-				// reading past the list's end throws instead, ending the whole check in the catch.
-				strLine = a_strLines[i++] as string;
+				// Every stored line is a non-null string, so only the list's end, read as null,
+				// stops the loop here.
+				strLine = (i < a_strLines.Count ? a_strLines[i++] : null) as string;
 				if(strLine == null)
 				{
 					break;
@@ -472,7 +472,7 @@ namespace Fendavel.RtrAgent
 				iAll = 12;
 			while(true)
 			{
-				strLine = a_strLines[i++] as string;
+				strLine = (i < a_strLines.Count ? a_strLines[i++] : null) as string;
 				if(strLine == null)
 				{
 					break;

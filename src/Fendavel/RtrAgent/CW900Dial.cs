@@ -276,7 +276,7 @@ namespace Fendavel.RtrAgent
 			// First form: the version sits in the next line, which is consumed by moving i on.
 			if(-1 != iPosition)
 			{
-				string		strAnswerLine			= arlAnswer[i++] as string;
+				string		strAnswerLine			= (i < arlAnswer.Count ? arlAnswer[i++] : null) as string;
 				if(null != strAnswerLine)
 				{
 					iPosition						= strAnswerLine.IndexOf("=\"");
@@ -302,10 +302,10 @@ namespace Fendavel.RtrAgent
 			if(-1 != iPosition)
 			{
 				// Two lines are consumed and only the second is searched; i is left one past it.
-				string		strAnswerLine			= arlAnswer[i++] as string;
+				string		strAnswerLine			= (i < arlAnswer.Count ? arlAnswer[i++] : null) as string;
 				if(null != strAnswerLine)
 				{
-					string	strAnswerLine2			= arlAnswer[i++] as string;
+					string	strAnswerLine2			= (i < arlAnswer.Count ? arlAnswer[i++] : null) as string;
 					if(null != strAnswerLine2)
 					{
 						iPosition					= strAnswerLine2.IndexOf(EmbeddedResources.ak(12660));
@@ -344,13 +344,13 @@ namespace Fendavel.RtrAgent
 		private int _processInetStatLine(ArrayList arlAnswer, ref int i, string strLine)
 		{
 			// we are expecting the status digit in the 2. following line
-			string		strAnswerLine			= arlAnswer[i++] as string;
+			string		strAnswerLine			= (i < arlAnswer.Count ? arlAnswer[i++] : null) as string;
 			if(null == strAnswerLine)
 				return 1;
 
 			// The line right after the trigger is passed over and the next one is searched; i ends
 			// one past it, so the caller does not examine either line again.
-			strAnswerLine						= arlAnswer[i++] as string;
+			strAnswerLine						= (i < arlAnswer.Count ? arlAnswer[i++] : null) as string;
 			if(null == strAnswerLine)
 				return 1;
 
@@ -416,8 +416,11 @@ namespace Fendavel.RtrAgent
 			{
 				// Every line read here is consumed from the caller's walk, even lines that are
 				// only counted.
-				string			strAnswerLine			= arlAnswer[i++] as string;
+				string			strAnswerLine			= (i < arlAnswer.Count ? arlAnswer[i++] : null) as string;
 
+				// The page's end stops the scan.
+				if(null == strAnswerLine)
+					break;
 
 				--iNumCharsToRead;
 				--iNumLinesToRead;
@@ -467,10 +470,9 @@ namespace Fendavel.RtrAgent
 						m_bIsWANConnected	= true;
 						if(-1 != iPosition)
 						{
-							// The address is read from seven characters after the marker's start
-							// up to "\");", or to the end of the line when that closing text is
-							// not on this line.
-							iPosition					+= 7;
+							// The address is read from the end of the marker up to "\");", or to
+							// the end of the line when that closing text is not on this line.
+							iPosition					+= "Jonas1Out1Online=1".Length;
 							int							iPosLast	= strAnswerLine.IndexOf("\");", iPosition);		// check if we've all data at this line...
 							if(-1 != iPosLast)
 							{
@@ -516,7 +518,7 @@ namespace Fendavel.RtrAgent
 			m_bIsWANConnected			= false;
 			while(true)
 			{
-				string			strAnswerLine			= arlAnswer[i++] as string;
+				string			strAnswerLine			= (i < arlAnswer.Count ? arlAnswer[i++] : null) as string;
 
 				// A null entry ends the scan before the counters change.
 				if(null == strAnswerLine)
@@ -548,10 +550,10 @@ namespace Fendavel.RtrAgent
 					// check if connected
 					if(-1 != (iPosition = strAnswerLine.IndexOf("Jonas1Out1Online=1")))
 					{
-						// The flag is set and the address is read from seven characters past the
-						// marker's start, but the scan goes on, so a later match overwrites it.
+						// The flag is set and the address is read from the end of the marker, but
+						// the scan goes on, so a later match overwrites it.
 						m_bIsWANConnected	= true;
-						iPosition					+= 7;
+						iPosition					+= "Jonas1Out1Online=1".Length;
 						int							iPosLast	= strAnswerLine.IndexOf("\");", iPosition);		// check if we've all data at this line...
 						if(-1 != iPosLast)
 						{
@@ -617,7 +619,7 @@ namespace Fendavel.RtrAgent
 			while(true)
 			{
 				// A null entry ends the scan.
-				string			strAnswerLine			= arlAnswer[i++] as string;
+				string			strAnswerLine			= (i < arlAnswer.Count ? arlAnswer[i++] : null) as string;
 
 				if(null == strAnswerLine)
 					break;
