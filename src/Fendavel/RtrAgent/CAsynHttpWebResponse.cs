@@ -23,8 +23,6 @@ namespace Fendavel.RtrAgent
             TextReader txtReader = null;
             // set the web request instance to the request state structure            
             responseState.request = objHTTPReq;
-            responseState.eException = null;
-            responseState.ResponseData.Length = 0;
             bool bReset = responseState.allDone.Reset();
             // reset the event to non signal - [WAIT handle]------------------->
             IAsyncResult asyncResult = (IAsyncResult)objHTTPReq.BeginGetResponse(new AsyncCallback(WebResponse_BeginGetResponse.RespCallback), responseState);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Net;
+using System.Threading;
 
 namespace Fendavel.RtrAgent
 {
@@ -15,7 +16,7 @@ namespace Fendavel.RtrAgent
         public Stream responseStream;
         public Exception eException;
         // signalled when this request's response has been read or has failed
-        public System.Threading.ManualResetEvent allDone;
+        public ManualResetEvent allDone;
 
         // maximum bytes
         private static int BUFFER_SIZE = 1024;
@@ -27,7 +28,7 @@ namespace Fendavel.RtrAgent
             ResponseData = new StringBuilder("") ;
             request = null;
             responseStream = null;
-            allDone = new System.Threading.ManualResetEvent(false);
+            allDone = new ManualResetEvent(false);
             return;   // (this)
         } // ResponseState	
     }
