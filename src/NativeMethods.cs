@@ -8,7 +8,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-internal sealed class Module
+internal sealed class NativeMethods
 {
   [DllImport(".\\TOTR64Device6.dll", EntryPoint = "TOTR64Device_Cleanup")]
   public static extern int TOTR64Device_Cleanup(IntPtr iInstance);

@@ -1,7 +1,7 @@
 /*
  * Holds small helper types for router discovery: a worker record, two identical tables of status
  * codes, an address pair with a label, and two ITOTR64Device adapters. Each adapter keeps the
- * handle that Init writes and passes it to every later call into Module. DynamicTotr64Device uses
+ * handle that Init writes and passes it to every later call into NativeMethods. DynamicTotr64Device uses
  * the entry points ending in 2, and NativeTotr64Device uses the others.
  */
 using System;
@@ -106,7 +106,7 @@ namespace App.Discovery
 			int num;
 			// The native result is returned unchanged; the ERROR_ methods give the values to
 			// compare it with: 0, 2 and 1413.
-			int num2 = Module.TOTR64Device_Init2(ref this.Handle, traceOn);
+			int num2 = NativeMethods.TOTR64Device_Init2(ref this.Handle, traceOn);
 			num = num2;
 			return num;
 		}
@@ -128,14 +128,14 @@ namespace App.Discovery
 		public int FindRouterEx(string gatewayIP, int duration)
 		{
 			int num;
-			int num2 = Module.TOTR64Device_FindRouterEx2(gatewayIP, duration, this.Handle);
+			int num2 = NativeMethods.TOTR64Device_FindRouterEx2(gatewayIP, duration, this.Handle);
 			num = num2;
 			return num;
 		}
 		public int FindRouterExEx(string gatewayIP, string adapterIP, int duration)
 		{
 			int num;
-			int num2 = Module.TOTR64Device_FindRouterExEx2(gatewayIP, adapterIP, duration, this.Handle);
+			int num2 = NativeMethods.TOTR64Device_FindRouterExEx2(gatewayIP, adapterIP, duration, this.Handle);
 			num = num2;
 			return num;
 		}
@@ -145,7 +145,7 @@ namespace App.Discovery
 		public int GetSSDPData(int iRtrNo, int iType, ref IntPtr lpBuf, ref int iSize)
 		{
 			int num;
-			int num2 = Module.TOTR64Device_GetSSDPData2(iRtrNo, iType, ref lpBuf, ref iSize, this.Handle);
+			int num2 = NativeMethods.TOTR64Device_GetSSDPData2(iRtrNo, iType, ref lpBuf, ref iSize, this.Handle);
 			num = num2;
 			return num;
 		}
@@ -156,18 +156,18 @@ namespace App.Discovery
 		public int GetServiceList(int iRtrNo, ref IntPtr pServiceList, ref int dwServiceListLen, ref IntPtr pPort, ref int dwlenIPwPort)
 		{
 			int num;
-			int num2 = Module.TOTR64Device_GetServiceList2(iRtrNo, ref pServiceList, ref dwServiceListLen, ref pPort, ref dwlenIPwPort, this.Handle);
+			int num2 = NativeMethods.TOTR64Device_GetServiceList2(iRtrNo, ref pServiceList, ref dwServiceListLen, ref pPort, ref dwlenIPwPort, this.Handle);
 			num = num2;
 			return num;
 		}
 		public int Cleanup()
 		{
-			int num = Module.TOTR64Device_Cleanup2(this.Handle);
+			int num = NativeMethods.TOTR64Device_Cleanup2(this.Handle);
 			return num;
 		}
 		public int Break()
 		{
-			int num = Module.TOTR64Device_Break2(this.Handle);
+			int num = NativeMethods.TOTR64Device_Break2(this.Handle);
 			return num;
 		}
 	}
@@ -187,7 +187,7 @@ namespace App.Discovery
 		/// </summary>
 		public int Init(bool traceOn)
 		{
-			int num = Module.TOTR64Device_Init(ref this.Handle, traceOn);
+			int num = NativeMethods.TOTR64Device_Init(ref this.Handle, traceOn);
 			return num;
 		}
 		public int ERROR_SUCCESS()
@@ -207,32 +207,32 @@ namespace App.Discovery
 		}
 		public int FindRouterEx(string gatewayIP, int duration)
 		{
-			int num = Module.TOTR64Device_FindRouterEx(gatewayIP, duration, this.Handle);
+			int num = NativeMethods.TOTR64Device_FindRouterEx(gatewayIP, duration, this.Handle);
 			return num;
 		}
 		public int FindRouterExEx(string gatewayIP, string adapterIP, int duration)
 		{
-			int num = Module.TOTR64Device_FindRouterExEx(gatewayIP, adapterIP, duration, this.Handle);
+			int num = NativeMethods.TOTR64Device_FindRouterExEx(gatewayIP, adapterIP, duration, this.Handle);
 			return num;
 		}
 		public int GetSSDPData(int iRtrNo, int iType, ref IntPtr lpBuf, ref int iSize)
 		{
-			int num = Module.TOTR64Device_GetSSDPData(iRtrNo, iType, ref lpBuf, ref iSize, this.Handle);
+			int num = NativeMethods.TOTR64Device_GetSSDPData(iRtrNo, iType, ref lpBuf, ref iSize, this.Handle);
 			return num;
 		}
 		public int GetServiceList(int iRtrNo, ref IntPtr pServiceList, ref int dwServiceListLen, ref IntPtr pPort, ref int dwlenIPwPort)
 		{
-			int num = Module.TOTR64Device_GetServiceList(iRtrNo, ref pServiceList, ref dwServiceListLen, ref pPort, ref dwlenIPwPort, this.Handle);
+			int num = NativeMethods.TOTR64Device_GetServiceList(iRtrNo, ref pServiceList, ref dwServiceListLen, ref pPort, ref dwlenIPwPort, this.Handle);
 			return num;
 		}
 		public int Cleanup()
 		{
-			int num = Module.TOTR64Device_Cleanup(this.Handle);
+			int num = NativeMethods.TOTR64Device_Cleanup(this.Handle);
 			return num;
 		}
 		public int Break()
 		{
-			int num = Module.TOTR64Device_Break(this.Handle);
+			int num = NativeMethods.TOTR64Device_Break(this.Handle);
 			return num;
 		}
 	}
