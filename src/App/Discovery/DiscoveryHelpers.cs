@@ -103,51 +103,36 @@ namespace App.Discovery
 		}
 		public int Init(bool traceOn)
 		{
-			int num;
 			// The native result is returned unchanged; the ERROR_ methods give the values to
 			// compare it with: 0, 2 and 1413.
-			int num2 = NativeMethods.TOTR64Device_Init2(ref this.Handle, traceOn);
-			num = num2;
-			return num;
+			return NativeMethods.TOTR64Device_Init2(ref this.Handle, traceOn);
 		}
 		public int ERROR_SUCCESS()
 		{
-			int num = 0;
-			return num;
+			return ErrorCodes.Success;
 		}
 		public int ERROR_FILE_NOT_FOUND()
 		{
-			int num = 2;
-			return num;
+			return ErrorCodes.FileNotFound;
 		}
 		public int ERROR_INVALID_INDEX()
 		{
-			int num = 1413;
-			return num;
+			return ErrorCodes.InvalidIndex;
 		}
 		public int FindRouterEx(string gatewayIP, int duration)
 		{
-			int num;
-			int num2 = NativeMethods.TOTR64Device_FindRouterEx2(gatewayIP, duration, this.Handle);
-			num = num2;
-			return num;
+			return NativeMethods.TOTR64Device_FindRouterEx2(gatewayIP, duration, this.Handle);
 		}
 		public int FindRouterExEx(string gatewayIP, string adapterIP, int duration)
 		{
-			int num;
-			int num2 = NativeMethods.TOTR64Device_FindRouterExEx2(gatewayIP, adapterIP, duration, this.Handle);
-			num = num2;
-			return num;
+			return NativeMethods.TOTR64Device_FindRouterExEx2(gatewayIP, adapterIP, duration, this.Handle);
 		}
 		/// <summary>
 		/// The buffer pointer and its size come back through the ref parameters.
 		/// </summary>
 		public int GetSSDPData(int iRtrNo, int iType, ref IntPtr lpBuf, ref int iSize)
 		{
-			int num;
-			int num2 = NativeMethods.TOTR64Device_GetSSDPData2(iRtrNo, iType, ref lpBuf, ref iSize, this.Handle);
-			num = num2;
-			return num;
+			return NativeMethods.TOTR64Device_GetSSDPData2(iRtrNo, iType, ref lpBuf, ref iSize, this.Handle);
 		}
 		/// <summary>
 		/// Both the service list and the port data come back as pointer and length pairs through
@@ -155,20 +140,15 @@ namespace App.Discovery
 		/// </summary>
 		public int GetServiceList(int iRtrNo, ref IntPtr pServiceList, ref int dwServiceListLen, ref IntPtr pPort, ref int dwlenIPwPort)
 		{
-			int num;
-			int num2 = NativeMethods.TOTR64Device_GetServiceList2(iRtrNo, ref pServiceList, ref dwServiceListLen, ref pPort, ref dwlenIPwPort, this.Handle);
-			num = num2;
-			return num;
+			return NativeMethods.TOTR64Device_GetServiceList2(iRtrNo, ref pServiceList, ref dwServiceListLen, ref pPort, ref dwlenIPwPort, this.Handle);
 		}
 		public int Cleanup()
 		{
-			int num = NativeMethods.TOTR64Device_Cleanup2(this.Handle);
-			return num;
+			return NativeMethods.TOTR64Device_Cleanup2(this.Handle);
 		}
 		public int Break()
 		{
-			int num = NativeMethods.TOTR64Device_Break2(this.Handle);
-			return num;
+			return NativeMethods.TOTR64Device_Break2(this.Handle);
 		}
 	}
 	internal sealed class NativeTotr64Device : Fendavel.RtrAgent.ITOTR64Device
@@ -187,53 +167,43 @@ namespace App.Discovery
 		/// </summary>
 		public int Init(bool traceOn)
 		{
-			int num = NativeMethods.TOTR64Device_Init(ref this.Handle, traceOn);
-			return num;
+			return NativeMethods.TOTR64Device_Init(ref this.Handle, traceOn);
 		}
 		public int ERROR_SUCCESS()
 		{
-			int num = 0;
-			return num;
+			return ErrorCodes.Success;
 		}
 		public int ERROR_FILE_NOT_FOUND()
 		{
-			int num = 2;
-			return num;
+			return ErrorCodes.FileNotFound;
 		}
 		public int ERROR_INVALID_INDEX()
 		{
-			int num = 1413;
-			return num;
+			return ErrorCodes.InvalidIndex;
 		}
 		public int FindRouterEx(string gatewayIP, int duration)
 		{
-			int num = NativeMethods.TOTR64Device_FindRouterEx(gatewayIP, duration, this.Handle);
-			return num;
+			return NativeMethods.TOTR64Device_FindRouterEx(gatewayIP, duration, this.Handle);
 		}
 		public int FindRouterExEx(string gatewayIP, string adapterIP, int duration)
 		{
-			int num = NativeMethods.TOTR64Device_FindRouterExEx(gatewayIP, adapterIP, duration, this.Handle);
-			return num;
+			return NativeMethods.TOTR64Device_FindRouterExEx(gatewayIP, adapterIP, duration, this.Handle);
 		}
 		public int GetSSDPData(int iRtrNo, int iType, ref IntPtr lpBuf, ref int iSize)
 		{
-			int num = NativeMethods.TOTR64Device_GetSSDPData(iRtrNo, iType, ref lpBuf, ref iSize, this.Handle);
-			return num;
+			return NativeMethods.TOTR64Device_GetSSDPData(iRtrNo, iType, ref lpBuf, ref iSize, this.Handle);
 		}
 		public int GetServiceList(int iRtrNo, ref IntPtr pServiceList, ref int dwServiceListLen, ref IntPtr pPort, ref int dwlenIPwPort)
 		{
-			int num = NativeMethods.TOTR64Device_GetServiceList(iRtrNo, ref pServiceList, ref dwServiceListLen, ref pPort, ref dwlenIPwPort, this.Handle);
-			return num;
+			return NativeMethods.TOTR64Device_GetServiceList(iRtrNo, ref pServiceList, ref dwServiceListLen, ref pPort, ref dwlenIPwPort, this.Handle);
 		}
 		public int Cleanup()
 		{
-			int num = NativeMethods.TOTR64Device_Cleanup(this.Handle);
-			return num;
+			return NativeMethods.TOTR64Device_Cleanup(this.Handle);
 		}
 		public int Break()
 		{
-			int num = NativeMethods.TOTR64Device_Break(this.Handle);
-			return num;
+			return NativeMethods.TOTR64Device_Break(this.Handle);
 		}
 	}
 }
