@@ -70,9 +70,9 @@ static class Program
             }
             foreach (RouterInfo info in discover.GetSSDPDataCntList())
             {
-                Console.WriteLine("router at " + info.AdapterIp);
-                Console.WriteLine("  location: " + info.Label);
-                foreach (string service in info.GatewayIp.Split('\n'))
+                Console.WriteLine("router at " + info.IPwPort);
+                Console.WriteLine("  location: " + info.Location);
+                foreach (string service in info.ServiceList.Split('\n'))
                     Console.WriteLine("  service: " + service);
             }
         }

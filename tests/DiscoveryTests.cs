@@ -57,9 +57,9 @@ namespace Fendavel.RtrAgent.Tests
                 Assert.True(find(discover));
                 var found = Assert.Single(discover.GetSSDPDataCntList().ToArray());
                 var info = (RouterInfo)found;
-                Assert.Equal("urn:dslforum-org:service:DeviceInfo:1\nurn:dslforum-org:service:WANPPPConnection:1", info.GatewayIp);
-                Assert.Equal(router.Address.Substring("http://".Length), info.AdapterIp);
-                Assert.Equal(location, info.Label);
+                Assert.Equal("urn:dslforum-org:service:DeviceInfo:1\nurn:dslforum-org:service:WANPPPConnection:1", info.ServiceList);
+                Assert.Equal(router.Address.Substring("http://".Length), info.IPwPort);
+                Assert.Equal(location, info.Location);
                 discover.Dispose();
             }
         }

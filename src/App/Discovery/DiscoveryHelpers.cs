@@ -1,8 +1,8 @@
 /*
  * Holds small helper types for router discovery: a worker record, two identical tables of status
- * codes, an address pair with a label, and two ITOTR64Device adapters. Each adapter keeps the
- * handle that Init writes and passes it to every later call into NativeMethods. DynamicTotr64Device uses
- * the entry points ending in 2, and NativeTotr64Device uses the others.
+ * codes, a found server's service list, address and location, and two ITOTR64Device adapters. Each
+ * adapter keeps the handle that Init writes and passes it to every later call into NativeMethods.
+ * DynamicTotr64Device uses the entry points ending in 2, and NativeTotr64Device uses the others.
  */
 using System;
 using System.Threading;
@@ -64,27 +64,27 @@ namespace App.Discovery
 		}
 	}
 	/// <summary>
-	/// Pairs a gateway address with a local adapter address, the same two strings FindRouterExEx
-	/// takes, plus a label.
+	/// Holds what GetServiceList and the SSDP location column give for one found server: its
+	/// service list, its IP address with port, and its location.
 	/// </summary>
 	internal sealed class RouterInfo : IDisposable
 	{
-		public string GatewayIp;
-		public string AdapterIp;
-		public string Label;
+		public string ServiceList;
+		public string IPwPort;
+		public string Location;
 
 		public RouterInfo()
 		{
-			GatewayIp = null;
-			AdapterIp = null;
-			Label = null;
+			ServiceList = null;
+			IPwPort = null;
+			Location = null;
 		}
 
-		public RouterInfo(string gatewayIp, string adapterIp, string label)
+		public RouterInfo(string serviceList, string ipwPort, string location)
 		{
-			GatewayIp = gatewayIp;
-			AdapterIp = adapterIp;
-			Label = label;
+			ServiceList = serviceList;
+			IPwPort = ipwPort;
+			Location = location;
 		}
 		public void Dispose()
 		{

@@ -85,11 +85,11 @@ namespace Fendavel.RtrAgent
 			{
 				// The field is cleared before the device's Cleanup runs, so a later Break or
 				// Cleanup on this object finds no device and doesn't call it again.
-				var tmpITOTR64Deivce = m_ITOTR64Device;
+				var device = m_ITOTR64Device;
 				m_ITOTR64Device = null;
 
-				var iCleanup = tmpITOTR64Deivce.Cleanup();
-				tmpITOTR64Deivce = null;
+				var iCleanup = device.Cleanup();
+				device = null;
 			}
 
 			// Neither the list nor its entries are removed here, so GetSSDPDataCntList still
@@ -105,10 +105,10 @@ namespace Fendavel.RtrAgent
 					for (var i = 0; i < m_SSDPDataCntList.Count; i++)
 					{
 
-						var theISSDPCache = (RouterInfo)m_SSDPDataCntList[i];
-						if (null != theISSDPCache)
+						var theRouterInfo = (RouterInfo)m_SSDPDataCntList[i];
+						if (null != theRouterInfo)
 						{
-							var theDispIF = theISSDPCache as IDisposable;
+							var theDispIF = theRouterInfo as IDisposable;
 							if (null != theDispIF)
 							{
 								theDispIF.Dispose();
@@ -391,37 +391,37 @@ namespace Fendavel.RtrAgent
 								}
 							}
 
-							var ptrDescription = IntPtr.Zero;
-							var cnt_a_dwIPn_aPortLen = 0;
+							var ptrServiceList = IntPtr.Zero;
+							var serviceListLen = 0;
 
 							var ptrIPwPort = IntPtr.Zero;
-							var cnt_a_dwIPwPortLen = 0;
+							var ipwPortLen = 0;
 
-							var strDescription = "";
+							var strIPwPort = "";
 
 							try
 							{
 
-								ptrDescription = IntPtr.Zero;
+								ptrServiceList = IntPtr.Zero;
 								ptrIPwPort = IntPtr.Zero;
 
-								// The buffer returned through ptrIPwPort is read as the device
-								// description, and the one returned through ptrDescription as the
-								// service list; each length is the character count to copy.
-								var iReturn = pITOTR64Device.GetServiceList(iServer, ref ptrDescription, ref cnt_a_dwIPn_aPortLen, ref ptrIPwPort, ref cnt_a_dwIPwPortLen);
+								// The buffer returned through ptrServiceList is read as the service
+								// list, and the one returned through ptrIPwPort as the server's IP
+								// address with port; each length is the character count to copy.
+								var iReturn = pITOTR64Device.GetServiceList(iServer, ref ptrServiceList, ref serviceListLen, ref ptrIPwPort, ref ipwPortLen);
 								if (iReturn == pITOTR64Device.ERROR_SUCCESS())
 								{
-									// A zero description length leaves strDescription empty, and
-									// the entry is still stored if a service list exists.
-									if (0 != cnt_a_dwIPwPortLen)
+									// A zero address length leaves strIPwPort empty, and the
+									// entry is still stored if a service list exists.
+									if (0 != ipwPortLen)
 									{
-										strDescription = Marshal.PtrToStringAnsi(ptrIPwPort, cnt_a_dwIPwPortLen);
-										Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "\t", "3. Device description entry", ": ", strDescription));
+										strIPwPort = Marshal.PtrToStringAnsi(ptrIPwPort, ipwPortLen);
+										Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "\t", "3. Device description entry", ": ", strIPwPort));
 									}
 
 									// A RouterInfo is added only when the service list is
 									// non-empty; a server without one is logged and skipped.
-									if (0 == cnt_a_dwIPn_aPortLen)
+									if (0 == serviceListLen)
 									{
 										Ouput.WriteLine("no Service list returned at SSDPDataCol");
 									}
@@ -429,8 +429,8 @@ namespace Fendavel.RtrAgent
 									{
 										//  Save SSDP 
 										//
-										var strServices = Marshal.PtrToStringAnsi(ptrDescription, cnt_a_dwIPn_aPortLen);
-										RouterInfo theSSDPEntry = new RouterInfo(strServices, strDescription, strLocationEntry);
+										var strServices = Marshal.PtrToStringAnsi(ptrServiceList, serviceListLen);
+										RouterInfo theSSDPEntry = new RouterInfo(strServices, strIPwPort, strLocationEntry);
 										var iRet = m_SSDPDataCntList.Add(theSSDPEntry);
 										fDiscoverFound = true;
 
@@ -461,10 +461,10 @@ namespace Fendavel.RtrAgent
 									Marshal.FreeHGlobal(ptrIPwPort); // release buffer which was allocated in SSDPDiscoverDll
 									ptrIPwPort = IntPtr.Zero;
 								}
-								if (IntPtr.Zero != ptrDescription)
+								if (IntPtr.Zero != ptrServiceList)
 								{
-									Marshal.FreeHGlobal(ptrDescription); // release buffer which was allocated in SSDPDiscoverDll
-									ptrDescription = IntPtr.Zero;
+									Marshal.FreeHGlobal(ptrServiceList); // release buffer which was allocated in SSDPDiscoverDll
+									ptrServiceList = IntPtr.Zero;
 								}
 							}
 						}
@@ -590,30 +590,30 @@ namespace Fendavel.RtrAgent
 								}
 							}
 
-							var ptrDescription = IntPtr.Zero;
-							var cnt_a_dwIPn_aPortLen = 0;
+							var ptrServiceList = IntPtr.Zero;
+							var serviceListLen = 0;
 
 							var ptrIPwPort = IntPtr.Zero;
-							var cnt_a_dwIPwPortLen = 0;
+							var ipwPortLen = 0;
 
-							var strDescription = "";
+							var strIPwPort = "";
 
 							try
 							{
 
-								ptrDescription = IntPtr.Zero;
+								ptrServiceList = IntPtr.Zero;
 								ptrIPwPort = IntPtr.Zero;
 
-								var iReturn = pITOTR64Device.GetServiceList(iServer, ref ptrDescription, ref cnt_a_dwIPn_aPortLen, ref ptrIPwPort, ref cnt_a_dwIPwPortLen);
+								var iReturn = pITOTR64Device.GetServiceList(iServer, ref ptrServiceList, ref serviceListLen, ref ptrIPwPort, ref ipwPortLen);
 								if (iReturn == pITOTR64Device.ERROR_SUCCESS())
 								{
-									if (0 != cnt_a_dwIPwPortLen)
+									if (0 != ipwPortLen)
 									{
-										strDescription = Marshal.PtrToStringAnsi(ptrIPwPort, cnt_a_dwIPwPortLen);
-										Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "\t", "3. Device description entry", ": ", strDescription));
+										strIPwPort = Marshal.PtrToStringAnsi(ptrIPwPort, ipwPortLen);
+										Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "\t", "3. Device description entry", ": ", strIPwPort));
 									}
 
-									if (0 == cnt_a_dwIPn_aPortLen)
+									if (0 == serviceListLen)
 									{
 										Ouput.WriteLine("no Service list returned at SSDPDataCol");
 									}
@@ -621,8 +621,8 @@ namespace Fendavel.RtrAgent
 									{
 										//  Save SSDP 
 										//
-										var strServices = Marshal.PtrToStringAnsi(ptrDescription, cnt_a_dwIPn_aPortLen);
-										RouterInfo theSSDPEntry = new RouterInfo(strServices, strDescription, strLocationEntry);
+										var strServices = Marshal.PtrToStringAnsi(ptrServiceList, serviceListLen);
+										RouterInfo theSSDPEntry = new RouterInfo(strServices, strIPwPort, strLocationEntry);
 										var iRet = m_SSDPDataCntList.Add(theSSDPEntry);
 										fDiscoverFound = true;
 									}
@@ -647,10 +647,10 @@ namespace Fendavel.RtrAgent
 									Marshal.FreeHGlobal(ptrIPwPort); // release buffer which was allocated in SSDPDiscoverDll
 									ptrIPwPort = IntPtr.Zero;
 								}
-								if (IntPtr.Zero != ptrDescription)
+								if (IntPtr.Zero != ptrServiceList)
 								{
-									Marshal.FreeHGlobal(ptrDescription); // release buffer which was allocated in SSDPDiscoverDll
-									ptrDescription = IntPtr.Zero;
+									Marshal.FreeHGlobal(ptrServiceList); // release buffer which was allocated in SSDPDiscoverDll
+									ptrServiceList = IntPtr.Zero;
 								}
 							}
 						}
