@@ -42,8 +42,8 @@ namespace Fendavel.RtrAgent
 		/// </summary>
 		private void InternalDispose()
 		{
-			var fStopThread = this.Break();
-			var fInternalDone = this.Cleanup();
+			this.Break();
+			this.Cleanup();
 		}
 
 
@@ -53,13 +53,11 @@ namespace Fendavel.RtrAgent
 		/// </summary>
 		public ArrayList GetSSDPDataCntList()
 		{
-			var ret = m_SSDPDataCntList;
-			return ret;
+			return m_SSDPDataCntList;
 		}
 
 
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Break()
 		{
 
@@ -67,17 +65,15 @@ namespace Fendavel.RtrAgent
 			// and the method reports true either way.
 			if (null != m_ITOTR64Device)
 			{
-				var iTOTR64Device_Break = m_ITOTR64Device.Break();
+				m_ITOTR64Device.Break();
 			}
 
-			var ret = true;
-			return ret;
+			return true;
 		}
 
 
 
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Cleanup()
 		{
 
@@ -88,8 +84,7 @@ namespace Fendavel.RtrAgent
 				var device = m_ITOTR64Device;
 				m_ITOTR64Device = null;
 
-				var iCleanup = device.Cleanup();
-				device = null;
+				device.Cleanup();
 			}
 
 			// Neither the list nor its entries are removed here, so GetSSDPDataCntList still
@@ -124,8 +119,7 @@ namespace Fendavel.RtrAgent
 				}
 			}
 
-			var ret = true;
-			return ret;
+			return true;
 		}
 
 
@@ -139,8 +133,7 @@ namespace Fendavel.RtrAgent
 		/// is logged and swallowed, so false means either that no entry was added or that the
 		/// attempt failed.
 		/// </summary>
-		[return: MarshalAs(UnmanagedType.U1)]
-		public bool FindSSDP(string gatewayIP, int duration, [MarshalAs(UnmanagedType.U1)] bool traceOn)
+		public bool FindSSDP(string gatewayIP, int duration, bool traceOn)
 		{
 			var ret = false;
 
@@ -161,7 +154,7 @@ namespace Fendavel.RtrAgent
 				}
 				catch (BadImageFormatException ex)
 				{
-					Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex.Message.ToString()));
+					Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex.Message));
 
 					// The second attempt replaces m_ITOTR64Device and logs only errors, not the
 					// True/False result; if it also fails, the method returns false.
@@ -172,16 +165,16 @@ namespace Fendavel.RtrAgent
 					}
 					catch (BadImageFormatException ex1)
 					{
-						Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex1.Message.ToString()));
+						Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex1.Message));
 					}
 					catch (Exception ex1)
 					{
-						Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex1.Message.ToString()));
+						Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex1.Message));
 					}
 				}
 				catch (Exception ex)
 				{
-					Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex.Message.ToString()));
+					Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex.Message));
 				}
 			}
 			else
@@ -201,11 +194,11 @@ namespace Fendavel.RtrAgent
 				}
 				catch (BadImageFormatException ex)
 				{
-					Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex.Message.ToString()));
+					Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex.Message));
 				}
 				catch (Exception ex)
 				{
-					Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex.Message.ToString()));
+					Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex.Message));
 				}
 			}
 
@@ -218,8 +211,7 @@ namespace Fendavel.RtrAgent
 		/// Uses the same selection and fallback as FindSSDP, but passes the local adapter address
 		/// on, so the search calls FindRouterExEx with both the gateway and the adapter IP.
 		/// </summary>
-		[return: MarshalAs(UnmanagedType.U1)]
-		public bool FindSSDPEx(string gatewayIP, string strAdapterIP, int duration, [MarshalAs(UnmanagedType.U1)] bool traceOn)
+		public bool FindSSDPEx(string gatewayIP, string strAdapterIP, int duration, bool traceOn)
 		{
 			var ret = false;
 
@@ -240,7 +232,7 @@ namespace Fendavel.RtrAgent
 				}
 				catch (BadImageFormatException ex)
 				{
-					Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex.Message.ToString()));
+					Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex.Message));
 
 					try
 					{
@@ -249,16 +241,16 @@ namespace Fendavel.RtrAgent
 					}
 					catch (BadImageFormatException ex1)
 					{
-						Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex1.Message.ToString()));
+						Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex1.Message));
 					}
 					catch (Exception ex1)
 					{
-						Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex1.Message.ToString()));
+						Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex1.Message));
 					}
 				}
 				catch (Exception ex)
 				{
-					Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex.Message.ToString()));
+					Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex.Message));
 				}
 			}
 			else
@@ -278,11 +270,11 @@ namespace Fendavel.RtrAgent
 				}
 				catch (BadImageFormatException ex)
 				{
-					Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex.Message.ToString()));
+					Ouput.WriteLine(string.Format("{0}{1}", "Bad Image Format Error: ", ex.Message));
 				}
 				catch (Exception ex)
 				{
-					Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex.Message.ToString()));
+					Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "Gateway with IP=", gatewayIP, " found Error=", ex.Message));
 				}
 			}
 
@@ -298,8 +290,7 @@ namespace Fendavel.RtrAgent
 		/// only after a successful search. The device's Cleanup is called on the Init-failure,
 		/// not-found, error and success paths, but not when an exception escapes.
 		/// </summary>
-		[return: MarshalAs(UnmanagedType.U1)]
-		public bool IsTR064SSDPGetServiceList(ITOTR64Device pITOTR64Device, string gatewayIP, int duration, [MarshalAs(UnmanagedType.U1)] bool traceOn)
+		public bool IsTR064SSDPGetServiceList(ITOTR64Device pITOTR64Device, string gatewayIP, int duration, bool traceOn)
 		{
 			// Cleared for each server, so a server whose column 5 gives no text is stored with a
 			// null location.
@@ -315,7 +306,7 @@ namespace Fendavel.RtrAgent
 			if (iInit == pITOTR64Device.ERROR_SUCCESS())
 			{
 
-				Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "\n****Test 2 - Find Router (0xBox)[TOTOTR64Device.dll]****IP-Address=", gatewayIP, " duration=", duration.ToString()));
+				Ouput.WriteLine(string.Format("{0}{1}{2}{3}", "\n****Test 2 - Find Router (0xBox)[TOTOTR64Device.dll]****IP-Address=", gatewayIP, " duration=", duration));
 				var iFind = pITOTR64Device.FindRouterEx(gatewayIP, duration);
 
 				// Not-found is handled apart from other failures: the device is cleaned up without
@@ -326,7 +317,7 @@ namespace Fendavel.RtrAgent
 					//   
 					//  Cleanup maybe neccessary
 					//
-					var iCleanup = pITOTR64Device.Cleanup();
+					pITOTR64Device.Cleanup();
 				}
 				else
 				{
@@ -350,13 +341,11 @@ namespace Fendavel.RtrAgent
 							for (var iCol = 1; iCol < 6; iCol++)
 							{
 								string strLocation = null;
-								int iReturn;
-								iReturn = 0;
 
 								try
 								{
 
-									iReturn = pITOTR64Device.GetSSDPData(iServer, iCol, ref ptr, ref iSize);
+									var iReturn = pITOTR64Device.GetSSDPData(iServer, iCol, ref ptr, ref iSize);
 									if (iReturn == pITOTR64Device.ERROR_INVALID_INDEX())
 									{
 										break;
@@ -431,7 +420,7 @@ namespace Fendavel.RtrAgent
 										//
 										var strServices = Marshal.PtrToStringAnsi(ptrServiceList, serviceListLen);
 										RouterInfo theSSDPEntry = new RouterInfo(strServices, strIPwPort, strLocationEntry);
-										var iRet = m_SSDPDataCntList.Add(theSSDPEntry);
+										m_SSDPDataCntList.Add(theSSDPEntry);
 										fDiscoverFound = true;
 
 
@@ -508,8 +497,7 @@ namespace Fendavel.RtrAgent
 		/// FindRouterExEx with the local adapter address as well as the gateway; the per-server and
 		/// per-column rules are the same.
 		/// </summary>
-		[return: MarshalAs(UnmanagedType.U1)]
-		public bool IsTR064SSDPGetServiceListEx(ITOTR64Device pITOTR64Device, string gatewayIP, string strAdapterIP, int duration, [MarshalAs(UnmanagedType.U1)] bool traceOn)
+		public bool IsTR064SSDPGetServiceListEx(ITOTR64Device pITOTR64Device, string gatewayIP, string strAdapterIP, int duration, bool traceOn)
 		{
 			// As in the non-Ex method, this value is cleared for each server, so a server without
 			// a column 5 is stored with a null location.
@@ -526,7 +514,7 @@ namespace Fendavel.RtrAgent
 			{
 
 				Ouput.WriteLine(string.Format("{0}{1}{2}{3}{4}{5}", "\n****Test 2 - Find Router (0xBox)[TOTOTR64Device.dll]****IP-Address=", gatewayIP
-																		  , " and local Adapter-IP=", strAdapterIP, " and duration=", duration.ToString()));
+																		  , " and local Adapter-IP=", strAdapterIP, " and duration=", duration));
 
 				var iFind = pITOTR64Device.FindRouterExEx(gatewayIP, strAdapterIP, duration);
 
@@ -536,7 +524,7 @@ namespace Fendavel.RtrAgent
 					//   
 					//  Cleanup maybe neccessary
 					//
-					var iCleanup = pITOTR64Device.Cleanup();
+					pITOTR64Device.Cleanup();
 				}
 				else
 				{
@@ -553,14 +541,12 @@ namespace Fendavel.RtrAgent
 							for (var iCol = 1; iCol < 6; iCol++)
 							{
 								string strLocation = null;
-								int iReturn;
-								iReturn = 0;
 
 								try
 								{
 
 
-									iReturn = pITOTR64Device.GetSSDPData(iServer, iCol, ref ptr, ref iSize);
+									var iReturn = pITOTR64Device.GetSSDPData(iServer, iCol, ref ptr, ref iSize);
 									if (iReturn == pITOTR64Device.ERROR_INVALID_INDEX())
 									{
 										break;
@@ -623,7 +609,7 @@ namespace Fendavel.RtrAgent
 										//
 										var strServices = Marshal.PtrToStringAnsi(ptrServiceList, serviceListLen);
 										RouterInfo theSSDPEntry = new RouterInfo(strServices, strIPwPort, strLocationEntry);
-										var iRet = m_SSDPDataCntList.Add(theSSDPEntry);
+										m_SSDPDataCntList.Add(theSSDPEntry);
 										fDiscoverFound = true;
 									}
 								}
@@ -690,7 +676,7 @@ namespace Fendavel.RtrAgent
 		/// Only the disposing path releases the device and the entries; Dispose() always passes
 		/// true.
 		/// </summary>
-		private void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		private void Dispose(bool disposing)
 		{
 			if (disposing)
 			{
