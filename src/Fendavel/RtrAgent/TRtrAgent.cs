@@ -39,7 +39,7 @@ namespace Fendavel.RtrAgent
         private int SetWanStatus( string strLine, int nPos )
         {
             m_strFirmware         =  "OK"  ;
-            nPos                 += String.Copy(  "WANSTATSTATUS\t"  ).Length;
+            nPos                 += "WANSTATSTATUS\t".Length;
             string strValue       = strLine.Substring( nPos, 1 );
             if(strValue.Equals(  "1"  ))
             {
@@ -52,57 +52,51 @@ namespace Fendavel.RtrAgent
                 if(EINETSTATE.UNKNOWN == m_eInetStatus)
                     m_eInetStatus     = EINETSTATE.INETOFFLINE;
             }
-            int nRet              = 1;
-            return nRet;
+            return 1;
         }
    #endregion
    #region private "WANSTATDSLSTATUS" doGet_WANSTATDSLSTATUS
         private int CheckDslStatus( string strLine, int nPos )
         {
-            nPos                 += String.Copy(  "WANSTATDSLSTATUS\t"  ).Length;
+            nPos                 += "WANSTATDSLSTATUS\t".Length;
             string strValue       = strLine.Substring( nPos, 1 );
             if(!strValue.Equals(  "1"  ))
                 m_eInetStatus     = EINETSTATE.NODSLACCESS;
-            int nRet              = 1;
-            return nRet;
+            return 1;
         }
   #endregion
   #region private "WANSTATINTERFACESTATUS" doGet_WANSTATINTERFACESTATUS
         private int CheckInterfaceStatus( string strLine, int nPos )
         {
-            nPos                 += String.Copy(  "WANSTATINTERFACESTATUS\t"  ).Length;
+            nPos                 += "WANSTATINTERFACESTATUS\t".Length;
             string strValue       = strLine.Substring( nPos, 1 );
             if(!strValue.Equals(  "1"  ))
                 m_eInetStatus     = EINETSTATE.INETBLOCKED;
-            int nRet              = 1;
-            return nRet;
+            return 1;
         }
   #endregion
   #region private "WANSTATINTERFACEIPADDR" doGet_WANSTATINTERFACEIPADDR
         private int ReadWanIpAddress( string strLine, int nPos )
         {
-            nPos                 += String.Copy(  "WANSTATINTERFACEIPADDR\t"  ).Length;
+            nPos                 += "WANSTATINTERFACEIPADDR\t".Length;
             int nEnd              = strLine.IndexOf(  '\t'  , nPos);
             m_strWANIpAddr        = strLine.Substring( nPos, nEnd-nPos );
-            int nRet              = 1;
-            return nRet;
+            return 1;
         }
   #endregion
         #endregion
         #region override public "dial" methods
         public override int InitialCheck(string strRouterAddr)
         {
-            int nRet              = InternalCheck(strRouterAddr,true);
-            return nRet;
+            return InternalCheck(strRouterAddr,true);
         }
         public override int OnlineCheck(string strRouterAddr)
         {
-            int nRet              = InternalCheck(strRouterAddr,false);
-            return nRet;
+            return InternalCheck(strRouterAddr,false);
         }
         private int InternalCheck(string strRouterAddr, bool bInitial)
         {
-            Ouput.WriteLine( String.Format("InitialCheck..."  , new object[ 0 ]));
+            Ouput.WriteLine( "InitialCheck..." );
             try
             {
                 string strUrl         = strRouterAddr + "FENSTERSTATISTIK";
@@ -169,7 +163,7 @@ namespace Fendavel.RtrAgent
                 }
                 if(0 == nFound)
                 {
-                    Ouput.WriteLine( String.Format( String.Format(   "Error_in_InitialCheck...{0}"  , new object[ 1 ] ), new object[ 0 ] ));
+                    Ouput.WriteLine( "Error_in_InitialCheck..." );
                     return 304;
                 }
             }
@@ -177,7 +171,7 @@ namespace Fendavel.RtrAgent
             {
                 return errorHandler(ex);
             }
-            Ouput.WriteLine( String.Format("InitialCheck...ok"  , new object[ 0 ]));
+            Ouput.WriteLine( "InitialCheck...ok" );
             return 0;
         }
         #endregion
@@ -210,7 +204,7 @@ namespace App.Discovery
 		public bool CheckValidationResult(System.Net.ServicePoint sp, System.Security.Cryptography.X509Certificates.X509Certificate cert, System.Net.WebRequest req, int problem)
 		{
 			// Only a certificate without any validation problem is accepted.
-			bool e = (0 == problem);return e;
+			return 0 == problem;
 		}
     }
     #endregion
@@ -443,31 +437,26 @@ namespace Fendavel.RtrAgent
     {
         private string m_strMac;
 
-        public MacAddress
-          (string mac)
+        public MacAddress(string mac)
         {
             m_strMac = mac;
         }
 
-        public override
-          string ToString()
+        public override string ToString()
         {
-            string e = m_strMac;return e;
+            return m_strMac;
         }
   #region sealed public class MacAddress.Equals
-        public override
-          bool Equals(object obj)
+        public override bool Equals(object obj)
         {
             if(obj==null)
                 return false;
             if(obj.GetType() != GetType())
                 return false;
-            bool e = Equals((MacAddress)obj);
-            return e;
+            return Equals((MacAddress)obj);
         }
 
-        public
-          bool Equals(MacAddress other)
+        public bool Equals(MacAddress other)
         {
             if(null == (object)other)
                 return false;
@@ -475,35 +464,26 @@ namespace Fendavel.RtrAgent
                 return String.IsNullOrEmpty(other.m_strMac);
             if(String.IsNullOrEmpty(other.m_strMac))
                 return false;
-            bool e = m_strMac.ToUpperInvariant() == other.m_strMac.ToUpperInvariant();
-            return e;
+            return m_strMac.ToUpperInvariant() == other.m_strMac.ToUpperInvariant();
         }
 
-        public override
-          int GetHashCode()
+        public override int GetHashCode()
         {
             if(String.IsNullOrEmpty(m_strMac))
                 return 0;
-            int e = m_strMac.ToUpperInvariant().GetHashCode();return e;
+            return m_strMac.ToUpperInvariant().GetHashCode();
         }
 
-        public static
-          bool operator ==(
-          MacAddress mac1,
-          MacAddress mac2)
+        public static bool operator ==(MacAddress mac1, MacAddress mac2)
         {
             if(null == (object)mac1)
                 return null == (object)mac2;
-            bool e = mac1.Equals(mac2);return e;
+            return mac1.Equals(mac2);
         }
 
-        public static
-          bool operator !=(
-          MacAddress mac1,
-          MacAddress mac2)
+        public static bool operator !=(MacAddress mac1, MacAddress mac2)
         {
-            bool e                = !(mac1 == mac2);
-            return e;
+            return !(mac1 == mac2);
         }
   #endregion
     }
@@ -646,7 +626,7 @@ namespace Fendavel.RtrAgent
 
         public TRtrAgentDoXXXEventArgs ( CTOTR64ActionResult retTActionResultTRtrAgentDoXXXResult, int Refer, MacAddress mac, string Actionname, bool configready ) : base ( Refer, mac )
         {
-            if(null!=(object)(retTActionResultTRtrAgentDoXXXResult))
+            if(null!=retTActionResultTRtrAgentDoXXXResult)
             {
                 m_eResult = (E_ACTIONRESULT)retTActionResultTRtrAgentDoXXXResult.eResult;
                 m_ulTR64Errorcode = retTActionResultTRtrAgentDoXXXResult.ulTR64Errorcode;
