@@ -106,7 +106,7 @@ namespace Fendavel.RtrAgent.Tests
         [Fact]
         public void CertificatePolicyAcceptsOnlyCertificatesWithoutProblems()
         {
-            var policy = new App.Discovery.AcceptAllCertificatePolicy();
+            var policy = new App.Discovery.ValidCertificatePolicy();
             Assert.True(policy.CheckValidationResult(null, null, null, 0));
             Assert.False(policy.CheckValidationResult(null, null, null, unchecked((int)0x800B0109)));
         }

@@ -194,10 +194,10 @@ namespace Fendavel.RtrAgent
 }
 namespace App.Discovery
 {
-    #region sealed internal class AcceptAllCertificatePolicy
-    sealed internal class AcceptAllCertificatePolicy:System.Net.ICertificatePolicy
+    #region sealed internal class ValidCertificatePolicy
+    sealed internal class ValidCertificatePolicy:System.Net.ICertificatePolicy
     {
-        public AcceptAllCertificatePolicy ()
+        public ValidCertificatePolicy ()
         {
         }
 

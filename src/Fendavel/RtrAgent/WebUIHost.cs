@@ -59,7 +59,7 @@ namespace Fendavel.RtrAgent
                 objHTTPReq.CachePolicy = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.NoCacheNoStore);
                 if (strUri.Contains("https://"))
                 {			
-                    System.Net.ServicePointManager.CertificatePolicy = new App.Discovery.AcceptAllCertificatePolicy();
+                    System.Net.ServicePointManager.CertificatePolicy = new App.Discovery.ValidCertificatePolicy();
                     System.Net.ServicePointManager.CheckCertificateRevocationList = false;
                 }
                 webResponse = new CAsynHttpWebResponse();
