@@ -22,7 +22,6 @@ namespace Fendavel.RtrAgent
             request = null;
             xmlDocument = null;
             allReqDone = new ManualResetEvent(false);
-            return;   // (this)
         } // RequestState	
     } // sealed class RequestState
     
@@ -33,7 +32,6 @@ namespace Fendavel.RtrAgent
         public CAsynHttpWebRequest()
         {
             requestState = new RequestState();
-            return;   // (this)
         }
 
         public CAsynHttpWebRequest(XmlDocument xmlDocument) : this()
@@ -51,8 +49,8 @@ namespace Fendavel.RtrAgent
             bool bHttpReqSuccess = false ;
             requestState.request = objHTTPReq;
             requestState.eException = null;
-            bool bReset = requestState.allReqDone.Reset();
-            IAsyncResult asyncResult = (IAsyncResult)objHTTPReq.BeginGetRequestStream(new AsyncCallback(WebRequest_BeginGetRequest.WriteCallBack),requestState);
+            requestState.allReqDone.Reset();
+            IAsyncResult asyncResult = objHTTPReq.BeginGetRequestStream(new AsyncCallback(WebRequest_BeginGetRequest.WriteCallBack),requestState);
             if (null != asyncResult)
             {
                 // wait here with timeout until WriteCallBack() has been called!
@@ -62,7 +60,7 @@ namespace Fendavel.RtrAgent
                             };
 
                 int nResult = WaitHandle.WaitAny(globalHandles , 30000, false);
-                bool bReq = requestState.allReqDone.Reset();
+                requestState.allReqDone.Reset();
                 bHttpReqSuccess = (0 == nResult);
             }	
             // is there an error from the WriteCallBack() function

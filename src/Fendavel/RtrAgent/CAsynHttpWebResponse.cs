@@ -14,7 +14,6 @@ namespace Fendavel.RtrAgent
         public CAsynHttpWebResponse()
         {
             responseState = new ResponseState();			
-            return;   // (this)
         }
 		
         // Makes a request to the server 
@@ -23,9 +22,9 @@ namespace Fendavel.RtrAgent
             TextReader txtReader = null;
             // set the web request instance to the request state structure            
             responseState.request = objHTTPReq;
-            bool bReset = responseState.allDone.Reset();
+            responseState.allDone.Reset();
             // reset the event to non signal - [WAIT handle]------------------->
-            IAsyncResult asyncResult = (IAsyncResult)objHTTPReq.BeginGetResponse(new AsyncCallback(WebResponse_BeginGetResponse.RespCallback), responseState);
+            IAsyncResult asyncResult = objHTTPReq.BeginGetResponse(new AsyncCallback(WebResponse_BeginGetResponse.RespCallback), responseState);
             if (null != asyncResult)
             {
                 // wait here with timeout until the response has been read!
@@ -40,8 +39,8 @@ namespace Fendavel.RtrAgent
                     objHTTPReq.Abort();
                     responseState.eException = new WebException("no response", WaitHandle.WaitTimeout == nWaitResult ? WebExceptionStatus.Timeout : WebExceptionStatus.RequestCanceled);
                 }
-                bool bRespDone = responseState.allDone.Reset();
-                bool bTReset = bEvent.Reset();
+                responseState.allDone.Reset();
+                bEvent.Reset();
             }
             if (null != responseState.response)
             {       

@@ -29,7 +29,6 @@ namespace Fendavel.RtrAgent
             request = null;
             responseStream = null;
             allDone = new ManualResetEvent(false);
-            return;   // (this)
         } // ResponseState	
     }
 }

@@ -9,7 +9,6 @@ namespace Fendavel.RtrAgent
 		{
 			this.m_strModelName = strModelName;
 			this.m_eRouterTyp = eRouterTyp; 
-			return;   // (this)
 		}
 
 		public TR64ModelNameListEntry()

@@ -19,7 +19,6 @@ namespace Fendavel.RtrAgent
         public WebRequest_BeginGetRequest(ManualResetEvent bEvent)
         {
             eTR064Event = bEvent;
-            return;   // (this)
         } // WebRequest_BeginGetRequest	
 		
         public static void WriteCallBack(IAsyncResult asyncResult)
@@ -36,7 +35,7 @@ namespace Fendavel.RtrAgent
                 doc.Save(streamWriter) ;
                 streamWriter.Close();
                 stream.Close();
-                bool bSet = requestState.allReqDone.Set();
+                requestState.allReqDone.Set();
             }
             catch (Exception ex)
             {
@@ -49,7 +48,7 @@ namespace Fendavel.RtrAgent
                     stream.Close(); 
                 }
                 requestState.eException = ex;
-                bool bSet = requestState.allReqDone.Set();
+                requestState.allReqDone.Set();
             }
         } // WriteCallBack		
     }

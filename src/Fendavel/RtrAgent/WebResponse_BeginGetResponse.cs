@@ -19,7 +19,6 @@ namespace Fendavel.RtrAgent
         public WebResponse_BeginGetResponse(ManualResetEvent bEvent)
         { 
             eTR064Event = bEvent;
-            return;   // (this)
         }
 		
         public static void RespCallback(IAsyncResult asynchronousResult)
@@ -32,7 +31,7 @@ namespace Fendavel.RtrAgent
                 responseState.response = request.EndGetResponse(asynchronousResult);
                 responseStream = responseState.response.GetResponseStream();
                 responseState.responseStream = responseStream;
-                IAsyncResult asynchronousInputRead = responseStream.BeginRead(responseState.bufferRead, 0, WebResponse_BeginGetResponse.BUFFER_SIZE , new AsyncCallback(ReadCallBack), responseState);
+                responseStream.BeginRead(responseState.bufferRead, 0, WebResponse_BeginGetResponse.BUFFER_SIZE , new AsyncCallback(ReadCallBack), responseState);
             }			
             catch (Exception ex)
             {
@@ -64,28 +63,28 @@ namespace Fendavel.RtrAgent
                         Encoding encoding = Encoding.UTF8 ;		            
                         strReceived = encoding.GetString(rs.bufferRead, 0, bytesRead);
                         rs.ResponseData.Append(strReceived) ;
-                        IAsyncResult asynchronousResult = responseStream.BeginRead(rs.bufferRead, 0, WebResponse_BeginGetResponse.BUFFER_SIZE , new AsyncCallback(ReadCallBack), rs);
+                        responseStream.BeginRead(rs.bufferRead, 0, WebResponse_BeginGetResponse.BUFFER_SIZE , new AsyncCallback(ReadCallBack), rs);
                     }
                     catch(Exception ex)
                     {
                         // end current read
                         responseStream.Close() ;
                         rs.eException = ex;
-                        bool bRet = rs.allDone.Set();
+                        rs.allDone.Set();
                     }
                 }	
                 else
                 {
                     // end current read
                     responseStream.Close() ;
-                    bool bRet = rs.allDone.Set();	
+                    rs.allDone.Set();	
                 }
             }
             catch (Exception ex)
             {
                 responseStream.Close() ;
                 rs.eException = ex;
-                bool bSet = rs.allDone.Set();
+                rs.allDone.Set();
             }		
         }       
     } // sealed class WebResponse_BeginGetResponse

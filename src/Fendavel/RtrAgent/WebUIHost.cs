@@ -32,7 +32,6 @@ namespace Fendavel.RtrAgent
             eTR064Event = bEvent;
             htPageCash = new Hashtable();
             response = String.Empty;
-            return;   // (this)
         }
 		
         /// <summary>
@@ -170,7 +169,7 @@ namespace Fendavel.RtrAgent
 			finally
 			{
 				// signal the main thread to continue.
-				bool bSet = connectDone.Set();			
+				connectDone.Set();			
 			}
 		} // SocketConnectCallback
 
@@ -180,7 +179,7 @@ namespace Fendavel.RtrAgent
 			try 
 			{
 				Socket client = (Socket) sendAsynResult.AsyncState;
-				int bytesSent = client.EndSend(sendAsynResult);                
+				client.EndSend(sendAsynResult);                
 			}
 			catch (Exception) 
 			{
@@ -188,7 +187,7 @@ namespace Fendavel.RtrAgent
 			finally
 			{
 				// Signal the main thread to continue.
-				bool bSet = sendDone.Set();
+				sendDone.Set();
 			}
 		} // SocketSendCallback
 
@@ -215,12 +214,12 @@ namespace Fendavel.RtrAgent
 				} 
 				else
 				{					
-					bool bSet = receiveDone.Set();					
+					receiveDone.Set();					
 				}
 			} 
 			catch (Exception) 
 			{
-				bool bSet = receiveDone.Set();
+				receiveDone.Set();
 			}
 		} // SocketReceiveCallback
         /// <summary>
@@ -277,7 +276,6 @@ namespace Fendavel.RtrAgent
             m_bWanIPDetectable = true;
             m_lUpstreamBitRate = 0;
             m_lDownstreamBitRate = 0 ;
-            return;   // (this)
         }
 
         /// <summary>
