@@ -31,20 +31,17 @@ namespace Fendavel.RtrAgent
 
 		public override int InitialCheck(string strRouterAddr)
 		{
-			int nRetCode	= DoOnline( strRouterAddr,true );
-			return nRetCode;
+			return DoOnline( strRouterAddr,true );
 		}
 
 		public override int OnlineCheck(string strRouterAddr)
 		{
-			int nRetCode = DoOnline( strRouterAddr,false );
-			return nRetCode;
+			return DoOnline( strRouterAddr,false );
 		}
 
 		private int DoOnline( string strRouterAddr, bool bIsInitialCheck)
 		{
 			int		nPos;
-			int		nRetCode;
 			int		i;
 			string	strData;
 
@@ -147,14 +144,12 @@ namespace Fendavel.RtrAgent
 			}
 			catch(Exception currexcption)
 			{
-				nRetCode = errorHandler(currexcption);
-				return nRetCode;
+				return errorHandler(currexcption);
 			}
 
 			// At this point, we're done, basically.
 			Ouput.WriteLine("Leaving doOnline().");
-			nRetCode = 0;
-			return nRetCode;
+			return 0;
 		}
 
 		/// <summary>
@@ -176,8 +171,7 @@ namespace Fendavel.RtrAgent
 				}
 			}
 
-			int nRetCode = 1;
-			return nRetCode;
+			return 1;
 		}
 
 
@@ -192,7 +186,6 @@ namespace Fendavel.RtrAgent
 			m_bIsWANConnected	= false;
 
 			int nPos	= strData.IndexOf("m_pTOPInfo->internetStatus=", 0);
-			int nRetCode;
 
 			if(-1 != nPos)
 			{
@@ -235,8 +228,7 @@ namespace Fendavel.RtrAgent
 					}
 				}
 			}
-			nRetCode = 1;
-			return nRetCode;
+			return 1;
 		}
 
 		/// <summary>

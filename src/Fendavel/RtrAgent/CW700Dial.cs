@@ -30,20 +30,17 @@ namespace Fendavel.RtrAgent
 
 		public override int InitialCheck(string strRouterAddr)
 		{
-			int nRetCode	= DoOnline( strRouterAddr, true );
-			return nRetCode;
+			return DoOnline( strRouterAddr, true );
 		}
 
 		public override int OnlineCheck(string strRouterAddr)
 		{
-			int nRetCode = DoOnline( strRouterAddr, false );
-			return nRetCode;
+			return DoOnline( strRouterAddr, false );
 		}
 
 		private int DoOnline( string strRouterAddr, bool bIsInitialCheck)
 		{
 			int		nPos;
-			int		nRetCode;
 			int		i;
 			string	strData;
 
@@ -129,14 +126,12 @@ namespace Fendavel.RtrAgent
 			}
 			catch(Exception currexcption)
 			{
-				nRetCode = errorHandler(currexcption);
-				return nRetCode;
+				return errorHandler(currexcption);
 			}
 
 			// At this point, we're done, basically.
 			Ouput.WriteLine("Leaving doOnline().");
-			nRetCode = 0;
-			return nRetCode;
+			return 0;
 		}
 
 		private int fetchProviderFlag(string strData, int nPst)
@@ -165,8 +160,7 @@ namespace Fendavel.RtrAgent
 				}
 			}
 
-			int nRetCode = 1;
-			return nRetCode;
+			return 1;
 		}
 
 		/// <summary>
@@ -194,7 +188,6 @@ namespace Fendavel.RtrAgent
 		private int fetchInternetStatus(ArrayList /* in */ al, ref int /* in/out */ nIdx, string strData)
 		{
 			int nPos	= strData.IndexOf("m_pTOPInfo->internetStatus=", 0);
-			int nRetCode;
 
 			nPos += "m_pTOPInfo->internetStatus=".Length;
 			string	strConnectionStatus;
@@ -221,8 +214,7 @@ namespace Fendavel.RtrAgent
 					m_eInetStatus = EINETSTATE.INETCONNECTED;			// internet connected
 					break;
 			}
-			nRetCode = 1;
-			return nRetCode;
+			return 1;
 		}
 
 		/// <summary>
@@ -241,8 +233,7 @@ namespace Fendavel.RtrAgent
 				nPosE = strData.IndexOf(";",nPos);
 				m_strWANIpAddr = strData.Substring( nPos, nPosE - nPos );
 			}
-			int nRetCode = 1;
-			return nRetCode;
+			return 1;
 		}
 
 		/// <summary>
@@ -253,7 +244,6 @@ namespace Fendavel.RtrAgent
 		{
 			int nPos		= strData.IndexOf("ADSL upstream synchronous rate",0);
 			int nPosE;
-			int nRetCode;
 
 			if(-1!=nPos)
 			{
@@ -263,8 +253,7 @@ namespace Fendavel.RtrAgent
 				m_lUpstreamBitRate = Convert.ToInt32(strUpstreamBitRate);
 
 			}
-			nRetCode = 1;
-			return nRetCode;
+			return 1;
 		}
 
 		/// <summary>
@@ -274,7 +263,6 @@ namespace Fendavel.RtrAgent
 		{
 			int nPos		= strData.IndexOf("ADSL downstream synchronous rate",0);
 			int nPosE;
-			int nRetCode;
 
 			if(-1!=nPos)
 			{
@@ -284,8 +272,7 @@ namespace Fendavel.RtrAgent
 				m_lDownstreamBitRate = Convert.ToInt32(strDownstreamBitRate);
 
 			}
-			nRetCode = 1;
-			return nRetCode;
+			return 1;
 		}
 
 		protected void Dispose(bool disposing)

@@ -33,10 +33,7 @@ namespace Fendavel.RtrAgent
 		/// </summary>
 		public override int InitialCheck(string strRouterAddr)
 		{
-			int			iRetVal;
-
-			iRetVal = CheckRouter(strRouterAddr, true);
-			return iRetVal;
+			return CheckRouter(strRouterAddr, true);
 		}
 		/// <summary>
 		/// Reads only the status page, so provider type and firmware keep whatever an earlier
@@ -44,16 +41,13 @@ namespace Fendavel.RtrAgent
 		/// </summary>
 		public override int OnlineCheck(string strRouterAddr)
 		{
-			int			iRetVal;
-
-			iRetVal	=	CheckRouter(strRouterAddr, false);
-			return iRetVal;
+			return CheckRouter(strRouterAddr, false);
 		}
 		/// <summary>
 		/// Returns 0 after both pages are scanned, 304 from the early provider-page exit, or
 		/// errorHandler's value for any exception; the helpers' own return values are ignored.
 		/// </summary>
-		private int CheckRouter(string strRouterAddr, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bInitialCheck)
+		private int CheckRouter(string strRouterAddr, bool bInitialCheck)
 		{
 			string		strLine;
 			int			iPos;
@@ -183,8 +177,7 @@ namespace Fendavel.RtrAgent
 			{
 				// Also receives the RouterTR64CapableException from the firmware check and any
 				// format or index error from the helpers.
-				int iRetVal = errorHandler(e);
-				return iRetVal;
+				return errorHandler(e);
 			}
 			object[] oParams = new object[0];
 			Ouput.WriteLine(String.Format(EmbeddedResources.ak(12525), oParams));
@@ -538,7 +531,7 @@ namespace Fendavel.RtrAgent
 			}
 			return 1;
 		}
-		protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bDisposing)
+		protected void Dispose(bool bDisposing)
 		{
 			if(bDisposing)
 			{

@@ -26,7 +26,7 @@ namespace Fendavel.RtrAgent
 		private void ReleaseResources()
         {}
 
-		protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bDisposing)
+		protected void Dispose(bool bDisposing)
         {
             if (bDisposing)
             {

@@ -138,7 +138,7 @@ namespace Fendavel.RtrAgent
 		/// The flag is marshalled as a one-byte boolean when called from native code. With false
 		/// nothing runs, and with true only the empty release step runs.
 		/// </summary>
-		protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bDisposing)
+		protected void Dispose(bool bDisposing)
 		{
 			if(bDisposing)
 			{
