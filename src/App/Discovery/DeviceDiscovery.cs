@@ -36,7 +36,7 @@ namespace App.Discovery
             this.Discovery = null;
             this.Scanner = new DialWorker(this);
             this.StopEvent = new ManualResetEvent(false);
-            this.Scanner.fp(this.StopEvent);
+            this.Scanner.SetDoneEvent(this.StopEvent);
             this.Agent = agent;
             this.IsInitialized = false;
             this.IsDisposed = false;

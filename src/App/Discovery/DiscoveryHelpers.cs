@@ -10,7 +10,7 @@ using System.Threading;
 namespace App.Discovery
 {
 	/// <summary>
-	/// Context is set here and DoneEvent by fp; Dial stays null.
+	/// Context is set here and DoneEvent by SetDoneEvent; Dial stays null.
 	/// </summary>
 	internal sealed class DialWorker
 	{
@@ -22,7 +22,7 @@ namespace App.Discovery
 		{
 			Context = param;
 		}
-		public void fp(ManualResetEvent doneEvent)
+		public void SetDoneEvent(ManualResetEvent doneEvent)
 		{
 			DoneEvent = doneEvent;
 		}
