@@ -52,8 +52,8 @@ namespace Fendavel.RtrAgent
 			string		strLine;
 			int			iPos;
 			ArrayList	a_strLines;
-			string		strNodeCaption;
-			TextReader	m_sTextReader;
+			string		strPageUrl;
+			TextReader	textReader;
 			
 			object[]	_oParams = new object[0];
 			Ouput.WriteLine(String.Format(EmbeddedResources.ak(12024), _oParams));
@@ -63,10 +63,10 @@ namespace Fendavel.RtrAgent
 				if(bInitialCheck)
 				{
 					//Seite holen
-					strNodeCaption = String.Concat(strRouterAddr, EmbeddedResources.ak(12047));
-					m_sTextReader	= m_WebUIHost.getWebPage(strNodeCaption);
+					strPageUrl = String.Concat(strRouterAddr, EmbeddedResources.ak(12047));
+					textReader	= m_WebUIHost.getWebPage(strPageUrl);
 					a_strLines = new ArrayList(100);
-					while((strLine = m_sTextReader.ReadLine()) != null)
+					while((strLine = textReader.ReadLine()) != null)
 					{
 						a_strLines.Add(strLine);
 					}
@@ -105,10 +105,10 @@ namespace Fendavel.RtrAgent
 					}
 				}
 
-				strNodeCaption = String.Concat(strRouterAddr, EmbeddedResources.ak(12190));
-				m_sTextReader	= m_WebUIHost.getWebPage(strNodeCaption);
+				strPageUrl = String.Concat(strRouterAddr, EmbeddedResources.ak(12190));
+				textReader	= m_WebUIHost.getWebPage(strPageUrl);
 				a_strLines = new ArrayList(100);
-				while((strLine = m_sTextReader.ReadLine()) != null)
+				while((strLine = textReader.ReadLine()) != null)
 				{
 					a_strLines.Add(strLine);
 				}
@@ -370,14 +370,14 @@ namespace Fendavel.RtrAgent
 		/// ak(12602), both searched after the marker, is tested for the connected marker, and the
 		/// address is taken as in ReadLinkStatus. If either bound is missing, nothing changes.
 		/// </summary>
-		private int ReadWanStatus(ArrayList a_strLines, ref int i, string strLine, int iDes)
+		private int ReadWanStatus(ArrayList a_strLines, ref int i, string strLine, int iMarkerPos)
 		{
-			iDes += EmbeddedResources.ak(12435).Length;
+			iMarkerPos += EmbeddedResources.ak(12435).Length;
 
 			int   iPos1,
 				  iPos2;
 			string strWAN = "";
-			iPos1 = strLine.IndexOf(EmbeddedResources.ak(12593), iDes);
+			iPos1 = strLine.IndexOf(EmbeddedResources.ak(12593), iMarkerPos);
 			if(-1 == iPos1)
 			{
 				return 1;
@@ -491,11 +491,11 @@ namespace Fendavel.RtrAgent
 									int iPos2 = strLine.IndexOf(EmbeddedResources.ak(13047), iPos1);
 									if(-1 != iPos2)
 									{
-										string strIPAddr = strLine.Substring(iPos1, iPos2 - iPos1);
+										string strBitRate = strLine.Substring(iPos1, iPos2 - iPos1);
 										// The text between ak(12593) plus four characters and
 										// ak(13047) must be a whole number, otherwise ToInt32
 										// throws into the catch.
-										m_lDownstreamBitRate = System.Convert.ToInt32(strIPAddr);
+										m_lDownstreamBitRate = System.Convert.ToInt32(strBitRate);
 									}
 									// Restarting the counter at five steps over the next five
 									// lines, so the sixth is the first one tested again.
@@ -513,8 +513,8 @@ namespace Fendavel.RtrAgent
 									int iPos2 = strLine.IndexOf(EmbeddedResources.ak(13047), iPos1);
 									if(-1 != iPos2)
 									{
-										string strIPAddr = strLine.Substring(iPos1, iPos2 - iPos1);
-										m_lUpstreamBitRate = System.Convert.ToInt32(strIPAddr);
+										string strBitRate = strLine.Substring(iPos1, iPos2 - iPos1);
+										m_lUpstreamBitRate = System.Convert.ToInt32(strBitRate);
 									}
 									// The counter is not reset here, so testing resumes on the
 									// very next line.
