@@ -1,7 +1,7 @@
 /*
  * The discovery helper as SSDPDiscover uses it: DynamicTotr64Device and NativeTotr64Device put the
- * native entry points of NativeMethods behind these members. The ERROR_ methods give the codes that the
- * other members return: success, no router found, and an index past the last answer.
+ * native entry points of NativeMethods behind these members. The ERROR_ methods give the codes that
+ * the other members return: success, no router found, and an index past the last answer.
  */
 using System;
 
