@@ -1,7 +1,7 @@
 /*
  * STAND-IN for the native TOTR64Device discovery helper (TOTR64Device6.dll and TOTR64Device3.dll),
- * which is outside code not in this repository. Written from its callers in src/NativeMethods.cs and
- * SSDPDiscover: it sends an SSDP M-SEARCH for TR-064 devices by UDP to the gateway, keeps the
+ * which is outside code not in this repository. Written from its callers in src/NativeMethods.cs
+ * and SSDPDiscover: it sends an SSDP M-SEARCH for TR-064 devices by UDP to the gateway, keeps the
  * answers, hands out their headers, and reads each device description over HTTP for its service
  * types. Built into libtotr64device.so by the library's project file; Fendavel.RtrAgent.dll.config
  * maps both DLL names to it for Mono.

@@ -286,15 +286,13 @@ namespace Fendavel.RtrAgent
         public virtual int InitialCheck(string strRouterAddr)
         {
             Debug.Assert(false, "Overide this Mehtod");
-            int nResult = 0 ;			
-            return nResult ;
+            return 0 ;
         }
 
         public virtual int OnlineCheck(string strRouterAddr)
         {
             Debug.Assert(false, "Overide this Mehtod");
-            int nResult = 0 ;			
-            return nResult ;
+            return 0 ;
         } // CSpeedPortDial.OnlineCheck            
 
         protected int errorHandler(Exception exception)
